@@ -9,6 +9,8 @@ using System.Windows.Forms;
 
 namespace BravaFen.UI
 {
+	using Keys = System.Windows.Forms.Keys;
+
 	/// <summary>
 	/// Dialog that captures one device button or axis for each standard gamepad input, in list
 	/// order: the four thumb axes first, then the buttons.

@@ -229,7 +229,7 @@ namespace BravaFen.UI
                 catch (Exception)
                 {
                     string message = BravaFen.Properties.Resources.Layout_Name_Invalid;
-                    DialogResult result = MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OKCancel);
+                    DialogResult result = MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OKCancel);
                     if (result == DialogResult.Cancel)
                     {
                         return;
@@ -240,7 +240,7 @@ namespace BravaFen.UI
                 if (File.Exists(path))
                 {
                     string message = BravaFen.Properties.Resources.Layout_Filename_Already_Exists;
-                    DialogResult result = MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNoCancel);
+                    DialogResult result = MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNoCancel);
                     // Yes falls through and overwrites the existing file.
                     if (result == DialogResult.No)
                     {
@@ -258,7 +258,7 @@ namespace BravaFen.UI
                 if (!HasValidSettings)
                 {
                     string message = BravaFen.Properties.Resources.Layout_Cannot_BeSaved_InvalidSettings;
-                    MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OK);
+                    MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OK);
                     return;
                 }
                 m_config.Name = layoutName;
@@ -337,7 +337,7 @@ namespace BravaFen.UI
                     if (bNewModeOneButton != selectedLayout.Config.SwirldDashOneButtonEnabled)
                     {
                         string message = BravaFen.Properties.Resources.Layout_Not_Support_GameMode;
-                        DialogResult result = MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNo);
+                        DialogResult result = MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNo);
                         if (result == DialogResult.Yes)
                         {
                             CustomizeSelectedLayout();
@@ -367,7 +367,7 @@ namespace BravaFen.UI
         private void buttonRemoveLayout_Click(object sender, EventArgs e)
         {
             string message = BravaFen.Properties.Resources.RemoveLayout_AskSure;
-            DialogResult result = MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNo);
+            DialogResult result = MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.YesNo);
             if (result == DialogResult.Yes)
             {
                 m_modified = true;
@@ -384,7 +384,7 @@ namespace BravaFen.UI
                 catch (Exception)
                 {
                     message = BravaFen.Properties.Resources.FailedRemovingLayout;
-                    MessageBox.Show(message, BravaFen.UI.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OK);
+                    MessageBox.Show(message, BravaFen.GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OK);
                 }
             }
         }

@@ -33,7 +33,7 @@ namespace BravaFen.UI
             this.SelectedDirectX = _currentDirectX;
             // On Windows XP the choice is forced to DX9 and DX11 is disabled. Because the value is
             // then no longer Undetermined, the closing check below will not block closing.
-            if (GSGraphicsConfig.IsWinXP())
+            if (GSGraphicsConfig.IsWinXP() != 0)
             {
                 this.SelectedDirectX = GSGraphicsConfig.eDirectX.DX9;
                 this.buttonDX11.Enabled = false;

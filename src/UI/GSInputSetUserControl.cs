@@ -10,6 +10,8 @@ using BravaFen.UIController;
 
 namespace BravaFen.UI
 {
+    using Keys = System.Windows.Forms.Keys;
+
     /// <summary>
     /// The control sets when we deal with setting inputs
     /// </summary>

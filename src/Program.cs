@@ -1,0 +1,36 @@
+using System;
+using System.Windows.Forms;
+using BravaFen.UI;
+
+namespace BravaFen
+{
+    internal static class Program
+    {
+        /// <summary>
+        /// With no argument the launcher opens; -endgame opens the end screen and
+        /// -donate [Default|GOG|GG|Demo_BuyTheGame|CdpPl] the donate screen of that client.
+        /// </summary>
+        [STAThread]
+        private static void Main(string[] _args)
+        {
+            Application.EnableVisualStyles();
+            if (_args.Length > 0 && _args[0] == "-endgame")
+            {
+                Application.Run(new GSEndGameForm());
+            }
+            else if (_args.Length > 0 && _args[0] == "-donate")
+            {
+                GSDonateForm donateForm = new GSDonateForm();
+                if (_args.Length > 1)
+                {
+                    donateForm.ScreenClient = (GSDonateForm.eScreenClient)Enum.Parse(typeof(GSDonateForm.eScreenClient), _args[1]);
+                }
+                Application.Run(donateForm);
+            }
+            else
+            {
+                Application.Run(new GSLauncherForm());
+            }
+        }
+    }
+}
