@@ -64,6 +64,8 @@ namespace BravaFen
             this.m_tabControl.Controls.Add(this.m_costumesPage);
             resources.ApplyResources(this.m_tabControl, "m_tabControl");
             this.m_tabControl.Name = "m_tabControl";
+            // Mono's TabPage.ImageKey setter needs an ImageList on its TabControl; an empty one shows no image.
+            this.m_tabControl.ImageList = new System.Windows.Forms.ImageList();
             this.m_tabControl.SelectedIndex = 0;
             // 
             // m_ControlsTabPage
