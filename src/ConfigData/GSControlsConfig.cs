@@ -782,10 +782,10 @@ namespace BravaFen.ConfigData
             switch (m_inputDevice)
             {
                 case eInputDevice.Keyboard:
-                    layoutAttribute.Value = "game_controller";
+                    layoutAttribute.Value = "keyboard";
                     break;
                 case eInputDevice.GameController:
-                    layoutAttribute.Value = "keyboard";
+                    layoutAttribute.Value = "game_controller";
                     break;
                 case eInputDevice.Both:
                     layoutAttribute.Value = "both";

@@ -81,7 +81,7 @@ namespace BravaFen.Feedback {
             }
             
             private void DoCleanup() {
-                if (string.IsNullOrEmpty(m_archiveFile)) {
+                if (!string.IsNullOrEmpty(m_archiveFile)) {
                     File.Delete(m_archiveFile);
                 }
                 if (m_bCleanMiningFiles) {

@@ -910,7 +910,7 @@ namespace BravaFen.UI
         // Helper function to translate Virtual Key codes
         private Keys MapVK_to_SB(GSControlsConfig.eSBInput _sbkey)
         {
-            // Several codes map to the same Keys value. For example, SB_KEY_MINUS and
+            // Several codes map to the same Keys value. For example, SB_KEY_NUMPADMINUS and
             // SB_KEY_SUBTRACT both give Keys.Subtract, and SB_KEY_BACK and SB_KEY_BACKSPACE both
             // give Keys.Back. For such a key, the scan in OnTextBox_KeyDown records whichever code
             // has the lower numeric value. Any code without a case maps to Keys.None.
@@ -962,11 +962,11 @@ namespace BravaFen.UI
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_MINUS:
                     {
-                        return Keys.Subtract;
+                        return Keys.OemMinus;
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_EQUALS:
                     {
-                        return Keys.Add;
+                        return Keys.Oemplus;
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_BACK:
                     {
@@ -1434,11 +1434,11 @@ namespace BravaFen.UI
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_NUMPADMINUS:
                     {
-                        return Keys.OemMinus;
+                        return Keys.Subtract;
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_NUMPADPLUS:
                     {
-                        return Keys.Oemplus;
+                        return Keys.Add;
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_NUMPADPERIOD:
                     {
