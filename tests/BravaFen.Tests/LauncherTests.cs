@@ -1,4 +1,6 @@
 using System.IO;
+using System.Windows.Forms;
+using BravaFen.ConfigData;
 using BravaFen.UI;
 using Xunit;
 
@@ -11,10 +13,60 @@ namespace BravaFen.Tests
         {
             Ui.Run(() =>
             {
-                GSLauncherForm launcher = new GSLauncherForm();
-                launcher.Show();
-                Ui.Pump(100);
-                Assert.Equal(new[] { "locale=en_US" }, File.ReadAllLines(Path.Combine(Ui.UserFolder, "locale.ini")));
+                Ui.StartLauncher();
+                Assert.Equal("locale=en_US" + System.Environment.NewLine, Ui.ReadUserFile("locale.ini"));
+            });
+        }
+
+        [Fact]
+        public void PlayAsksForTheUndeterminedDirectXSavesItAndStartsThatGame()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("config.ini", "width=1280", "height=720", "refresh_rate=60", "selected_dx=undetermined");
+                GSLauncherForm launcher = Ui.StartLauncher();
+                using (Ui.WhenShown("GSDirectXSelectForm", form => Ui.Get<Button>(form, "buttonDX9").PerformClick()))
+                {
+                    Ui.Get<Button>(launcher, "m_playGameButton").PerformClick();
+                }
+                string config = Ui.ReadUserFile("config.ini");
+                Assert.Contains("selected_dx=dx9", config);
+                Assert.Contains("width=1280", config);
+                Assert.Equal(Ui.GameFolder, Ui.WorkingDirectoryOf("Bubsy_DX9.exe"));
+            });
+        }
+
+        [Fact]
+        public void PlayFromThePadAppliesTheBigPictureModeAndStartsTheDX11Game()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("config.ini", "width=1024", "height=768", "fullscreen=false", "selected_dx=dx11");
+                GSLauncherForm launcher = Ui.StartLauncher();
+                launcher.PressedStart();
+                string config = Ui.ReadUserFile("config.ini");
+                Assert.Contains("width=1920", config);
+                Assert.Contains("fullscreen=true", config);
+                Assert.Equal(Ui.GameFolder, Ui.WorkingDirectoryOf("Bubsy.exe"));
+            });
+        }
+
+        [Fact]
+        public void SettingsHandsBackTheDirectXChosenThere()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("config.ini", "width=1280", "height=720", "selected_dx=dx11");
+                GSLauncherForm launcher = Ui.StartLauncher();
+                using (Ui.WhenShown("GSMainForm", form =>
+                {
+                    ((GSMainForm)form).GraphicsConfig.SelectedDirectX = GSGraphicsConfig.eDirectX.DX9;
+                    form.Close();
+                }))
+                {
+                    Ui.Get<Button>(launcher, "m_settingsButton").PerformClick();
+                }
+                Assert.Equal(GSGraphicsConfig.eDirectX.DX9, Ui.Get<GSGraphicsConfig.eDirectX>(launcher, "m_launchingDirectX"));
             });
         }
     }

@@ -28,6 +28,12 @@ namespace BravaFen.Tests
             if (Directory.Exists(GameFolder)) Directory.Delete(GameFolder, true);
             CopyFolder(Path.Combine(repository, "data_common"), Path.Combine(GameFolder, "data_common"));
             Directory.CreateDirectory(Path.Combine(GameFolder, "bin"));
+            foreach (string game in new[] { "Bubsy.exe", "Bubsy_DX9.exe" })
+            {
+                File.Copy(Path.Combine(repository, game), Path.Combine(GameFolder, game));
+                System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(GameFolder, game)).WaitForExit();
+            }
+            Environment.SetEnvironmentVariable("PATH", GameFolder + ":" + Environment.GetEnvironmentVariable("PATH"));
             Thread thread = new Thread(() =>
             {
                 Application.EnableVisualStyles();
@@ -80,11 +86,73 @@ namespace BravaFen.Tests
         }
 
         /// <summary>
-        /// Answers the message boxes that the next actions show, in order, and records their texts.
+        /// While the result lives, each form of type _typeName that is shown (modal ones too) is
+        /// handed to _act once.
         /// </summary>
-        internal static MessageBoxAnswers Answer(params DialogResult[] _answers)
+        internal static IDisposable WhenShown(string _typeName, Action<Form> _act)
         {
-            return new MessageBoxAnswers(_answers);
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            System.Collections.Generic.List<Form> seen = new System.Collections.Generic.List<Form>();
+            timer.Interval = 50;
+            timer.Tick += (s, e) =>
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == _typeName && f.Visible && !seen.Contains(f));
+                if (form == null) return;
+                seen.Add(form);
+                _act(form);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>
+        /// Answers the message boxes shown next, in order (Cancel past the list), and records their texts.
+        /// </summary>
+        internal static IDisposable Answer(System.Collections.Generic.List<string> _texts, params DialogResult[] _answers)
+        {
+            return WhenShown("MessageBoxForm", box =>
+            {
+                _texts.Add(Get<string>(box, "msgbox_text"));
+                box.DialogResult = _texts.Count <= _answers.Length ? _answers[_texts.Count - 1] : DialogResult.Cancel;
+            });
+        }
+
+        /// <summary>Opens the launcher as Main does; its OnLoad creates the settings dialog.</summary>
+        internal static BravaFen.UI.GSLauncherForm StartLauncher()
+        {
+            BravaFen.UI.GSLauncherForm launcher = new BravaFen.UI.GSLauncherForm();
+            launcher.Show();
+            Pump(50);
+            return launcher;
+        }
+
+        internal static void WriteUserFile(string _name, params string[] _lines)
+        {
+            Directory.CreateDirectory(UserFolder);
+            File.WriteAllLines(Path.Combine(UserFolder, _name), _lines);
+        }
+
+        internal static string ReadUserFile(string _name)
+        {
+            return File.ReadAllText(Path.Combine(UserFolder, _name));
+        }
+
+        /// <summary>The working directory of the running process whose command line names _exe, or null.</summary>
+        internal static string WorkingDirectoryOf(string _exe)
+        {
+            foreach (string process in Directory.GetDirectories("/proc"))
+            {
+                try
+                {
+                    if (File.ReadAllText(Path.Combine(process, "cmdline")).Contains(_exe))
+                    {
+                        System.Diagnostics.Process readlink = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("readlink", Path.Combine(process, "cwd")) { UseShellExecute = false, RedirectStandardOutput = true });
+                        return readlink.StandardOutput.ReadToEnd().Trim();
+                    }
+                }
+                catch (Exception) { }
+            }
+            return null;
         }
 
         internal static T Get<T>(object _target, string _field)
@@ -116,32 +184,6 @@ namespace BravaFen.Tests
                 if (field != null) return field;
             }
             throw new MissingFieldException(_type.Name, _field);
-        }
-    }
-
-    internal sealed class MessageBoxAnswers : IDisposable
-    {
-        private readonly System.Windows.Forms.Timer m_timer = new System.Windows.Forms.Timer();
-        private readonly DialogResult[] m_answers;
-        internal readonly System.Collections.Generic.List<string> Texts = new System.Collections.Generic.List<string>();
-
-        internal MessageBoxAnswers(DialogResult[] _answers)
-        {
-            m_answers = _answers;
-            m_timer.Interval = 50;
-            m_timer.Tick += (s, e) =>
-            {
-                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible);
-                if (box == null) return;
-                Texts.Add(Ui.Get<string>(box, "msgbox_text"));
-                box.DialogResult = Texts.Count <= m_answers.Length ? m_answers[Texts.Count - 1] : DialogResult.Cancel;
-            };
-            m_timer.Start();
-        }
-
-        public void Dispose()
-        {
-            m_timer.Dispose();
         }
     }
 }
