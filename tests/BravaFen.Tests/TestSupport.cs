@@ -18,6 +18,8 @@ namespace BravaFen.Tests
     /// </summary>
     internal static class Ui
     {
+        private static Exception s_handlerFailure;
+        private static readonly System.Collections.Generic.List<Form> s_forms = new System.Collections.Generic.List<Form>();
         private static readonly BlockingCollection<Action> s_work = new BlockingCollection<Action>();
         internal static readonly string GameFolder = Path.Combine(Path.GetTempPath(), "bravafen-tests-game");
         internal static readonly string UserFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Bubsy");
@@ -37,7 +39,7 @@ namespace BravaFen.Tests
             Thread thread = new Thread(() =>
             {
                 Application.EnableVisualStyles();
-                Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+                Application.ThreadException += (s, e) => s_handlerFailure = e.Exception;
                 foreach (Action action in s_work.GetConsumingEnumerable()) action();
             });
             thread.SetApartmentState(ApartmentState.STA);
@@ -64,18 +66,44 @@ namespace BravaFen.Tests
                     {
                         Environment.CurrentDirectory = Path.Combine(GameFolder, "bin");
                         if (Directory.Exists(UserFolder)) Directory.Delete(UserFolder, true);
+                        s_handlerFailure = null;
                         _body();
+                        failure = s_handlerFailure;
                     }
                     catch (Exception e) { failure = e; }
                     finally
                     {
-                        foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) form.Dispose();
+                        s_forms.AddRange(Application.OpenForms.Cast<Form>());
+                        foreach (Form form in s_forms)
+                        {
+                            StopTimers(form, new System.Collections.Generic.HashSet<object>());
+                            form.Dispose();
+                        }
+                        s_forms.Clear();
                         done.Set();
                     }
                 });
                 done.Wait();
             }
             if (failure != null) throw new Exception(failure.Message, failure);
+        }
+
+        /// <summary>
+        /// The program's forms live until it exits, so their controls' timers never stop; a test
+        /// stops them (in the controls its fields hold, shown or not) before disposing the form.
+        /// </summary>
+        private static void StopTimers(object _owner, System.Collections.Generic.HashSet<object> _seen)
+        {
+            if (_owner == null || !_seen.Add(_owner)) return;
+            for (Type type = _owner.GetType(); type != null && type.Assembly == typeof(GSMainForm).Assembly; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value = field.GetValue(_owner);
+                    if (value is System.Windows.Forms.Timer timer) timer.Stop();
+                    else if (value is Control) StopTimers(value, _seen);
+                }
+            }
         }
 
         /// <summary>Pumps the UI thread's messages (and its timers) for _milliseconds.</summary>
@@ -122,8 +150,22 @@ namespace BravaFen.Tests
         {
             BravaFen.UI.GSLauncherForm launcher = new BravaFen.UI.GSLauncherForm();
             launcher.Show();
+            s_forms.Add(launcher);
+            s_forms.Add(GSMainForm.Instance);
             Pump(50);
             return launcher;
+        }
+
+        /// <summary>
+        /// Opens the settings dialog as the launcher's Settings button does (modeless here, so the
+        /// test can act on it): big-picture mode on for a pad, off for the mouse.
+        /// </summary>
+        internal static GSMainForm OpenSettings(bool _bigPicture = false)
+        {
+            StartLauncher().BigPictureModeEnabled = _bigPicture;
+            GSMainForm.Instance.Show();
+            Pump(50);
+            return GSMainForm.Instance;
         }
 
         internal static void WriteUserFile(string _name, params string[] _lines)

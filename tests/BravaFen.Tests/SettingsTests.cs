@@ -1,0 +1,156 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BravaFen.ConfigData;
+using BravaFen.UI;
+using Xunit;
+
+namespace BravaFen.Tests
+{
+    public class SettingsTests
+    {
+        private static T Page<T>(GSMainForm _form, string _name) where T : Control
+        {
+            return Ui.Get<T>(_form, _name);
+        }
+
+        private static void Save(GSMainForm _form, List<string> _messages, params DialogResult[] _answers)
+        {
+            using (Ui.Answer(_messages, _answers))
+            {
+                Ui.Get<Button>(_form, "m_saveButton").PerformClick();
+            }
+        }
+
+        [Fact]
+        public void GraphicsPageChoicesAreSavedToConfigIni()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                GSGraphicsUserControl page = Page<GSGraphicsUserControl>(form, "m_graphicsUserControl");
+                Ui.Get<ComboBox>(page, "m_aspectRatioCB").SelectedItem = "4:3";
+                Ui.Get<ComboBox>(page, "m_resolutionCB").SelectedItem = "1024x768";
+                Ui.Get<CheckBox>(page, "m_fullScreenCheckbox").Checked = false;
+                Ui.Get<CheckBox>(page, "checkBoxVSync").Checked = false;
+                Ui.Get<ComboBox>(page, "m_shaderQualityCB").SelectedItem = "Low";
+                Ui.Get<ComboBox>(page, "m_shadowsCB").SelectedItem = "Off";
+                Ui.Get<ComboBox>(page, "m_particleQualityCB").SelectedItem = "Half";
+                Ui.Get<ComboBox>(page, "m_distortionCB").SelectedItem = "Off";
+                Ui.Get<ComboBox>(page, "m_antialiasingCB").SelectedItem = "Off";
+                Ui.Get<ComboBox>(page, "comboBoxDirectX").SelectedItem = "DirectX 9";
+                List<string> messages = new List<string>();
+                Save(form, messages, DialogResult.OK);
+                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, messages);
+                Assert.Equal(new[] { "width=1024", "height=768", "bits_per_pixel=32", "refresh_rate=60", "fullscreen=false", "vsync=false",
+                                     "shader_quality=low", "particle_quality=half_resolution", "distortion=false", "shadows=false",
+                                     "antialiasing=false", "selected_dx=dx9" },
+                             File.ReadAllLines(Path.Combine(Ui.UserFolder, "config.ini")).Take(12));
+            });
+        }
+
+        [Fact]
+        public void AudioPageVolumesAreSavedToProfileDat()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
+                Ui.Get<TrackBar>(page, "m_volumeTrackBar").Value = 80;
+                Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value = 20;
+                Save(form, new List<string>(), DialogResult.OK);
+                string profile = Ui.ReadUserFile("profile.dat");
+                Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.8\" />", profile);
+                Assert.Contains("<audio_sound_volume type=\"FLOAT\" value=\"0.2\" />", profile);
+            });
+        }
+
+        [Fact]
+        public void FirstRunMovesAnOldAudioconfigIniIntoProfileDat()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70");
+                GSMainForm form = Ui.OpenSettings();
+                Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.3\" />", Ui.ReadUserFile("profile.dat"));
+                Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "audioconfig.ini")));
+                Assert.Equal(70, Ui.Get<TrackBar>(Page<GSAudioUserControl>(form, "m_audioUserControl"), "m_effectsVolumeTrackBar").Value);
+            });
+        }
+
+        [Fact]
+        public void SaveAndCloseSavesThenClosesWithoutAskingAgain()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                Ui.Get<CheckBox>(Page<GSGraphicsUserControl>(form, "m_graphicsUserControl"), "checkBoxVSync").Checked = false;
+                List<string> messages = new List<string>();
+                using (Ui.Answer(messages, DialogResult.OK))
+                {
+                    Ui.Get<Button>(form, "buttonSaveClose").PerformClick();
+                }
+                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, messages);
+                Assert.False(form.Visible);
+                Assert.Contains("vsync=false", Ui.ReadUserFile("config.ini"));
+            });
+        }
+
+        [Fact]
+        public void ClosingWithAModifiedPageAsksAndCancelKeepsTheDialogOpen()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                Ui.Get<CheckBox>(Page<GSGraphicsUserControl>(form, "m_graphicsUserControl"), "checkBoxVSync").Checked = false;
+                List<string> messages = new List<string>();
+                using (Ui.Answer(messages, DialogResult.Cancel, DialogResult.No))
+                {
+                    form.Close();
+                    Assert.True(form.Visible);
+                    form.Close();
+                }
+                Assert.Equal(new[] { Properties.Resources.Save_Before_Close, Properties.Resources.Save_Before_Close }, messages);
+                Assert.False(form.Visible);
+                Assert.DoesNotContain("vsync=false", Ui.ReadUserFile("config.ini"));
+            });
+        }
+
+        [Fact]
+        public void LeavingAModifiedPageAsksAndYesSavesThatPage()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                TabControl tabs = Ui.Get<TabControl>(form, "m_tabControl");
+                tabs.SelectedTab = Ui.Get<TabPage>(form, "m_graphicsTabPage");
+                Ui.Get<CheckBox>(Page<GSGraphicsUserControl>(form, "m_graphicsUserControl"), "m_fullScreenCheckbox").Checked = false;
+                List<string> messages = new List<string>();
+                using (Ui.Answer(messages, DialogResult.Yes))
+                {
+                    tabs.SelectedTab = Ui.Get<TabPage>(form, "m_audioTabPage");
+                }
+                Assert.Equal(new[] { Properties.Resources.TabChange_AskSave }, messages);
+                Assert.Contains("fullscreen=false", Ui.ReadUserFile("config.ini"));
+            });
+        }
+
+        [Fact]
+        public void AnInvalidVideoModeIsNotSavedAndSaysSo()
+        {
+            Ui.Run(() =>
+            {
+                GSMainForm form = Ui.OpenSettings();
+                string before = Ui.ReadUserFile("config.ini");
+                SBVideoMode unlisted = SBVideoMode.Parse("800x600x32 60 Hz");
+                form.GraphicsConfig.VideoMode = unlisted;
+                Ui.Get<GSGraphicsUserControl>(form, "m_graphicsUserControl").Config = null;
+                List<string> messages = new List<string>();
+                Save(form, messages, DialogResult.OK);
+                Assert.Equal(new[] { Properties.Resources.Video_Settings_Invalid_Not_Saved }, messages);
+                Assert.Equal(before, Ui.ReadUserFile("config.ini"));
+            });
+        }
+    }
+}
