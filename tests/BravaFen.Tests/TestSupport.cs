@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using BravaFen.ConfigData;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -73,6 +75,10 @@ namespace BravaFen.Tests
                     catch (Exception e) { failure = e; }
                     finally
                     {
+                        Pad.Disconnect();
+                        Steamworks.SteamController.ConnectedControllers.Clear();
+                        Steamworks.SteamController.HeldActions.Clear();
+                        Steamworks.SteamController.ActionOrigins.Clear();
                         s_forms.AddRange(Application.OpenForms.Cast<Form>());
                         foreach (Form form in s_forms)
                         {
@@ -83,7 +89,7 @@ namespace BravaFen.Tests
                         done.Set();
                     }
                 });
-                done.Wait();
+                if (!done.Wait(TimeSpan.FromMinutes(2))) throw new TimeoutException("The UI thread is still busy: an unanswered dialog?");
             }
             if (failure != null) throw new Exception(failure.Message, failure);
         }
@@ -226,6 +232,30 @@ namespace BravaFen.Tests
                 if (field != null) return field;
             }
             throw new MissingFieldException(_type.Name, _field);
+        }
+    }
+
+    /// <summary>The game pad of the native stand-in: buttons in eButton order, axes in eAnalogControl order.</summary>
+    internal static class Pad
+    {
+        [DllImport("DemoConfigUtilitiesDll.dll")]
+        private static extern void SetPadState(int _connected, int _xbox360, byte[] _buttons, int _buttonCount, float[] _axes, int _axisCount);
+
+        internal static void Connect(bool _xbox360, params object[] _held)
+        {
+            byte[] buttons = new byte[(int)GSControlsConfig.eButton.BUTTON_END];
+            float[] axes = new float[(int)GSControlsConfig.eAnalogControl.ANALOGCONTROL_END];
+            for (int i = 0; i < _held.Length; i++)
+            {
+                if (_held[i] is GSControlsConfig.eButton button) buttons[(int)button] = 1;
+                else axes[(int)(GSControlsConfig.eAnalogControl)_held[i]] = (float)_held[++i];
+            }
+            SetPadState(1, _xbox360 ? 1 : 0, buttons, buttons.Length, axes, axes.Length);
+        }
+
+        internal static void Disconnect()
+        {
+            SetPadState(0, 0, null, 0, null, 0);
         }
     }
 }
