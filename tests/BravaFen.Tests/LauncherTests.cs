@@ -42,8 +42,9 @@ namespace BravaFen.Tests
             Ui.Run(() =>
             {
                 Ui.WriteUserFile("config.ini", "width=1024", "height=768", "fullscreen=false", "selected_dx=dx11");
-                GSLauncherForm launcher = Ui.StartLauncher();
-                launcher.PressedStart();
+                Ui.StartLauncher();
+                Pad.Connect(true, GSControlsConfig.eButton.BUTTON_START);
+                Ui.Pump(300);
                 string config = Ui.ReadUserFile("config.ini");
                 Assert.Contains("width=1920", config);
                 Assert.Contains("fullscreen=true", config);

@@ -69,12 +69,15 @@ namespace BravaFen.Tests
                         Environment.CurrentDirectory = Path.Combine(GameFolder, "bin");
                         if (Directory.Exists(UserFolder)) Directory.Delete(UserFolder, true);
                         s_handlerFailure = null;
+                        // As at a program start, the pad is polled (Play stops it).
+                        BravaFen.UIController.GSUIController.Instance.Start();
                         _body();
-                        failure = s_handlerFailure;
                     }
                     catch (Exception e) { failure = e; }
                     finally
                     {
+                        // An exception in an event handler is the cause of what the body saw.
+                        failure = s_handlerFailure ?? failure;
                         Pad.Disconnect();
                         Steamworks.SteamController.ConnectedControllers.Clear();
                         Steamworks.SteamController.HeldActions.Clear();
@@ -82,6 +85,8 @@ namespace BravaFen.Tests
                         s_forms.AddRange(Application.OpenForms.Cast<Form>());
                         foreach (Form form in s_forms)
                         {
+                            // Each launcher hooked its handler to the shared controllers for good.
+                            if (form is BravaFen.UI.GSLauncherForm launcher && launcher.GamepadUIControlHandler != null) launcher.GamepadUIControlHandler.Enabled = false;
                             StopTimers(form, new System.Collections.Generic.HashSet<object>());
                             form.Dispose();
                         }
