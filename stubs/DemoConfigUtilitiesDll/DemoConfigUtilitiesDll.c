@@ -18,6 +18,9 @@
 #include <stdlib.h>
 #include <string.h>
 #include <math.h>
+#include <dirent.h>
+#include <strings.h>
+#include <sys/stat.h>
 
 #define EXPORT __attribute__((visibility("default")))
 
@@ -204,6 +207,42 @@ EXPORT int GetAdapterFromWindow(void *window, int *isPrimaryDevice)
 
 EXPORT int IsWinXP(void) { return 0; }
 
+/*
+ * The Windows file system ignores case, and the program names one folder both "Portrait" and
+ * "portrait" (which Mono may create as two): the path is resolved as Windows would find it, each
+ * component matching any existing entry that differs only in case, trying the folders that match
+ * until the whole path exists. When none does, the path stays as written.
+ */
+static int ResolveFrom(char *path, char *component)
+{
+    char *next = strchr(component, '/');
+    size_t length = next ? (size_t)(next - component) : strlen(component);
+    char name[256];
+    struct stat info;
+    if (length == 0 || length >= sizeof(name)) return next ? ResolveFrom(path, next + 1) : stat(path, &info) == 0;
+    memcpy(name, component, length);
+    name[length] = 0;
+    char saved = component[-1];
+    component[-1] = 0;
+    DIR *dir = opendir(component == path + 1 ? "/" : path);
+    component[-1] = saved;
+    int found = 0;
+    for (struct dirent *entry; dir && !found && (entry = readdir(dir)); )
+    {
+        if (strlen(entry->d_name) != length || strcasecmp(entry->d_name, name) != 0) continue;
+        memcpy(component, entry->d_name, length);
+        found = next ? ResolveFrom(path, next + 1) : 1;
+    }
+    if (dir) closedir(dir);
+    if (!found) memcpy(component, name, length);
+    return found;
+}
+
+static void ResolveCase(char *path)
+{
+    if (path[0] == '/') ResolveFrom(path, path + 1);
+}
+
 /* A UTF-16 path from CharSet.Unicode as a UTF-8 path with '/' separators; free() the result. */
 static char *ToPath(const uint16_t *text)
 {
@@ -224,6 +263,7 @@ static char *ToPath(const uint16_t *text)
         else { *p++ = (char)(0xF0 | (c >> 18)); *p++ = (char)(0x80 | ((c >> 12) & 0x3F)); *p++ = (char)(0x80 | ((c >> 6) & 0x3F)); *p++ = (char)(0x80 | (c & 0x3F)); }
     }
     *p = 0;
+    ResolveCase(out);
     return out;
 }
 
@@ -277,6 +317,7 @@ EXPORT int PackFile(const uint16_t *rootDirectory, const uint16_t *sourceListFil
         char *full = malloc(strlen(root) + strlen(line) + 1);
         strcpy(full, root);
         strcat(full, line);
+        ResolveCase(full);
         FILE *in = fopen(full, "rb");
         free(full);
         if (!in) { result = 2; break; }
