@@ -74,7 +74,7 @@ namespace SBTools
         }
 
         // The header: one folder with the Copy coder holding every non-empty file as a
-        // sub-stream, then the names, with empty files marked as empty streams.
+        // sub-stream, then the names, with empty files marked as empty streams that are files.
         private byte[] BuildHeader(List<byte[]> _contents, long _packedSize)
         {
             MemoryStream header = new MemoryStream();
@@ -133,6 +133,16 @@ namespace SBTools
                     header.WriteByte(0x0E);
                     WriteNumber(header, (ulong)emptyStreams.Length);
                     header.Write(emptyStreams, 0, emptyStreams.Length);
+                    // Every empty stream is a file, not a folder.
+                    int emptyCount = _contents.Count - nonEmpty.Count;
+                    byte[] emptyFiles = new byte[(emptyCount + 7) / 8];
+                    for (int i = 0; i < emptyCount; i++)
+                    {
+                        emptyFiles[i / 8] |= (byte)(0x80 >> (i % 8));
+                    }
+                    header.WriteByte(0x0F);
+                    WriteNumber(header, (ulong)emptyFiles.Length);
+                    header.Write(emptyFiles, 0, emptyFiles.Length);
                 }
                 MemoryStream names = new MemoryStream();
                 names.WriteByte(0x00);
