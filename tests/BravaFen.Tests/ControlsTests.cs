@@ -27,14 +27,6 @@ namespace BravaFen.Tests
             return Ui.Get<ComboBox>(_page, "comboBoxPredefinedLayouts").Items.Cast<string>().ToArray();
         }
 
-        private static void Save(GSMainForm _form)
-        {
-            using (Ui.Answer(new List<string>(), DialogResult.OK))
-            {
-                Ui.Get<Button>(_form, "m_saveButton").PerformClick();
-            }
-        }
-
         /// <summary>Clicks _box and presses _key on the X display, as a user does.</summary>
         private static void PressKeyIn(TextBox _box, string _key)
         {
@@ -71,7 +63,7 @@ namespace BravaFen.Tests
                 TextBox box = Box(page, GSControlsConfig.eGameControls.Jump, 1);
                 PressKeyIn(box, "minus");
                 Assert.Equal(Properties.Resources.SB_KEY_MINUS, box.Text);
-                Save(form);
+                Ui.Save(form, DialogResult.OK);
                 Assert.Contains("UserSettings_SB_KEY_MINUS", Ui.ReadUserFile("user_input.xml"));
             });
         }
@@ -107,7 +99,7 @@ namespace BravaFen.Tests
                 Ui.Get<ComboBox>(page, "comboBoxInputGameMode").SelectedItem = Properties.Resources.ManualSwitch_TwoButtons;
                 Ui.Get<CheckBox>(page, "checkBoxSwapSticks").Checked = true;
                 Ui.Get<CheckBox>(page, "checkBoxForceFeedback").Checked = true;
-                Save(form);
+                Ui.Save(form, DialogResult.OK);
                 string profile = Ui.ReadUserFile("profile.dat");
                 Assert.Contains("<input_input_mode type=\"STRING\" value=\"MANUAL_TWO\" />", profile);
                 Assert.Contains("<input_swap_stick type=\"BOOL\" value=\"true\" />", profile);
@@ -174,12 +166,7 @@ namespace BravaFen.Tests
                 PressKeyIn(Box(page, GSControlsConfig.eGameControls.Left, 1), "s");
                 Assert.Equal("", Box(page, GSControlsConfig.eGameControls.Jump, 0).Text);
                 string before = Ui.ReadUserFile("user_input.xml");
-                List<string> messages = new List<string>();
-                using (Ui.Answer(messages, DialogResult.OK, DialogResult.OK))
-                {
-                    Ui.Get<Button>(form, "m_saveButton").PerformClick();
-                }
-                Assert.Equal(Properties.Resources.Controls_Settings_Invalid_Not_Saved, messages[0]);
+                Assert.Equal(Properties.Resources.Controls_Settings_Invalid_Not_Saved, Ui.Save(form, DialogResult.OK, DialogResult.OK)[0]);
                 Assert.Equal(before, Ui.ReadUserFile("user_input.xml"));
             });
         }

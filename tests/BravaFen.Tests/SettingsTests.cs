@@ -15,14 +15,6 @@ namespace BravaFen.Tests
             return Ui.Get<T>(_form, _name);
         }
 
-        private static void Save(GSMainForm _form, List<string> _messages, params DialogResult[] _answers)
-        {
-            using (Ui.Answer(_messages, _answers))
-            {
-                Ui.Get<Button>(_form, "m_saveButton").PerformClick();
-            }
-        }
-
         [Fact]
         public void GraphicsPageChoicesAreSavedToConfigIni()
         {
@@ -40,9 +32,7 @@ namespace BravaFen.Tests
                 Ui.Get<ComboBox>(page, "m_distortionCB").SelectedItem = "Off";
                 Ui.Get<ComboBox>(page, "m_antialiasingCB").SelectedItem = "Off";
                 Ui.Get<ComboBox>(page, "comboBoxDirectX").SelectedItem = "DirectX 9";
-                List<string> messages = new List<string>();
-                Save(form, messages, DialogResult.OK);
-                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, messages);
+                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, Ui.Save(form, DialogResult.OK));
                 Assert.Equal(new[] { "width=1024", "height=768", "bits_per_pixel=32", "refresh_rate=60", "fullscreen=false", "vsync=false",
                                      "shader_quality=low", "particle_quality=half_resolution", "distortion=false", "shadows=false",
                                      "antialiasing=false", "selected_dx=dx9" },
@@ -59,7 +49,7 @@ namespace BravaFen.Tests
                 GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
                 Ui.Get<TrackBar>(page, "m_volumeTrackBar").Value = 80;
                 Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value = 20;
-                Save(form, new List<string>(), DialogResult.OK);
+                Ui.Save(form, DialogResult.OK);
                 string profile = Ui.ReadUserFile("profile.dat");
                 Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.8\" />", profile);
                 Assert.Contains("<audio_sound_volume type=\"FLOAT\" value=\"0.2\" />", profile);
@@ -146,9 +136,7 @@ namespace BravaFen.Tests
                 SBVideoMode unlisted = SBVideoMode.Parse("800x600x32 60 Hz");
                 form.GraphicsConfig.VideoMode = unlisted;
                 Ui.Get<GSGraphicsUserControl>(form, "m_graphicsUserControl").Config = null;
-                List<string> messages = new List<string>();
-                Save(form, messages, DialogResult.OK);
-                Assert.Equal(new[] { Properties.Resources.Video_Settings_Invalid_Not_Saved }, messages);
+                Assert.Equal(new[] { Properties.Resources.Video_Settings_Invalid_Not_Saved }, Ui.Save(form, DialogResult.OK));
                 Assert.Equal(before, Ui.ReadUserFile("config.ini"));
             });
         }

@@ -124,6 +124,17 @@ namespace BravaFen.Tests
             while (DateTime.Now < end) { Application.DoEvents(); Thread.Sleep(10); }
         }
 
+        /// <summary>Clicks the settings dialog's Save, answering its message boxes; returns their texts.</summary>
+        internal static System.Collections.Generic.List<string> Save(GSMainForm _form, params DialogResult[] _answers)
+        {
+            System.Collections.Generic.List<string> messages = new System.Collections.Generic.List<string>();
+            using (Answer(messages, _answers))
+            {
+                Get<Button>(_form, "m_saveButton").PerformClick();
+            }
+            return messages;
+        }
+
         /// <summary>
         /// While the result lives, each form of type _typeName that is shown (modal ones too) is
         /// handed to _act once.

@@ -62,12 +62,7 @@ namespace BravaFen.Tests
                 {
                     Ui.Get<Button>(page, "buttonChangeCute").PerformClick();
                 }
-                List<string> messages = new List<string>();
-                using (Ui.Answer(messages, DialogResult.OK))
-                {
-                    Ui.Get<Button>(form, "m_saveButton").PerformClick();
-                }
-                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, messages);
+                Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, Ui.Save(form, DialogResult.OK));
                 string folder = Ui.Get<string>(page, "m_portraitWorkingDirectory");
                 Assert.Equal("DDS ", new string(File.ReadAllBytes(Path.Combine(folder, "me.dds")).Take(4).Select(b => (char)b).ToArray()));
                 Assert.Equal("PAK1", new string(File.ReadAllBytes(Path.Combine(folder, "Data.pak")).Take(4).Select(b => (char)b).ToArray()));
@@ -90,10 +85,7 @@ namespace BravaFen.Tests
                     ComboBox costumes = Ui.Get<ComboBox>(Ui.Get<GSCostumesUserControl>(form, "m_costumesUserControl"), "comboBoxCostumes");
                     Assert.Equal(new[] { Properties.Resources.Original, Properties.Resources.LinkCrow }, costumes.Items.Cast<string>());
                     costumes.SelectedItem = Properties.Resources.LinkCrow;
-                    using (Ui.Answer(new List<string>(), DialogResult.OK))
-                    {
-                        Ui.Get<Button>(form, "m_saveButton").PerformClick();
-                    }
+                    Ui.Save(form, DialogResult.OK);
                     Assert.Contains("giana_costume=LinkCrow", Ui.ReadUserFile("unlockconfig.ini"));
                 }
                 finally
