@@ -236,12 +236,12 @@ namespace BravaFen.ConfigData
 			}
 
 
-			// These four volumes turn percentages into fractions, so music_volume=80 becomes 0.8.
-			// verbosity_volume is not scaled here.
+			// These five volumes turn percentages into fractions, so music_volume=80 becomes 0.8.
 			ret.m_musicVolume /= 100.0f;
 			ret.m_soundEffectsVolume /= 100.0f;
 			ret.m_voiceVolume /= 100.0f;
 			ret.m_ambientVolume /= 100.0f;
+			ret.m_verbosityVolume /= 100.0f;
 
 			fs.Close();
 

@@ -61,11 +61,14 @@ namespace BravaFen.Tests
         {
             Ui.Run(() =>
             {
-                Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70");
+                Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70", "verbosity_volume=60");
                 GSMainForm form = Ui.OpenSettings();
                 Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.3\" />", Ui.ReadUserFile("profile.dat"));
+                Assert.Contains("<audio_vo_probability type=\"FLOAT\" value=\"0.6\" />", Ui.ReadUserFile("profile.dat"));
                 Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "audioconfig.ini")));
-                Assert.Equal(70, Ui.Get<TrackBar>(Page<GSAudioUserControl>(form, "m_audioUserControl"), "m_effectsVolumeTrackBar").Value);
+                GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
+                Assert.Equal(70, Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value);
+                Assert.Equal(60, Ui.Get<TrackBar>(page, "m_verbositySlider").Value);
             });
         }
 
