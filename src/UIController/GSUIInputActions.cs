@@ -113,9 +113,9 @@ namespace BravaFen.UIController
 
                             if (m_digitalActionStates[i_action] == eInputActionState.RELEASED || m_digitalActionStates[i_action] == eInputActionState.JUST_RELEASED)
                             {
-                                // With no press the state drops to INACTIVE, not RELEASED, so the
-                                // next press needs one tick of the action seen up first.
-                                m_digitalActionStates[i_action] = b_current_state ? eInputActionState.JUST_PRESSED : eInputActionState.INACTIVE;
+                                // With no press the state stays RELEASED, so the next press gives
+                                // JUST_PRESSED on the tick that sees it.
+                                m_digitalActionStates[i_action] = b_current_state ? eInputActionState.JUST_PRESSED : eInputActionState.RELEASED;
                             }
                             else if (m_digitalActionStates[i_action] == eInputActionState.PRESSED || m_digitalActionStates[i_action] == eInputActionState.JUST_PRESSED)
                             {

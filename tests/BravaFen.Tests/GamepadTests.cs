@@ -36,14 +36,14 @@ namespace BravaFen.Tests
             {
                 SteamController.ConnectedControllers.Add(new ControllerHandle_t(7));
                 TabControl pages = OpenPagesFromThePad();
-                // An action counts as pressed only after a tick has seen it up (RELEASED).
-                GSUIInputActions.InputActionController controller = GSUIInputActions.Instance.GetController();
-                while (controller.GetDigitalActionState(GSUIInputActions.eInputActionsDigital.launcher_nextpage) != GSUIInputActions.eInputActionState.RELEASED)
-                {
-                    Ui.Pump(10);
-                }
+                // Ticks driven as the timer drives them: the first sees the action up, the second
+                // leaves it idle, and the press comes on the third.
+                GSUIInputActions.Instance.GetController().Reset(new ControllerHandle_t(7));
+                Ui.Call(GSUIInputActions.Instance, "Timer_OnTick", null, System.EventArgs.Empty);
+                Ui.Call(GSUIInputActions.Instance, "Timer_OnTick", null, System.EventArgs.Empty);
                 SteamController.HeldActions.Add("launcher_nextpage");
-                Ui.Pump(300);
+                Ui.Call(GSUIInputActions.Instance, "Timer_OnTick", null, System.EventArgs.Empty);
+                Ui.Pump(50);
                 Assert.Equal(1, pages.SelectedIndex);
             });
         }
