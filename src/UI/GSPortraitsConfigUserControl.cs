@@ -4,8 +4,8 @@ namespace BravaFen.UI
 {
     internal partial class GSPortraitsConfigUserControl : System.Windows.Forms.UserControl
     {
-        private const string DARK_PICTURE_FILENAME = "painting02_cute_kickstarter_c.dds";
-        private const string CUTE_PICTURE_FILENAME = "painting02_dark_kickstarter_c.dds";
+        private const string DARK_PICTURE_FILENAME = "painting02_dark_kickstarter_c.dds";
+        private const string CUTE_PICTURE_FILENAME = "painting02_cute_kickstarter_c.dds";
 
         /// <summary>
         /// The buffer at _data must stay locked for the whole call.

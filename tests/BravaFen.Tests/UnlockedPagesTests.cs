@@ -64,8 +64,12 @@ namespace BravaFen.Tests
                 }
                 Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, Ui.Save(form, DialogResult.OK));
                 string folder = Ui.Get<string>(page, "m_portraitWorkingDirectory");
-                Assert.Equal("DDS ", new string(File.ReadAllBytes(Path.Combine(folder, "me.dds")).Take(4).Select(b => (char)b).ToArray()));
-                Assert.Equal("PAK1", new string(File.ReadAllBytes(Path.Combine(folder, "Data.pak")).Take(4).Select(b => (char)b).ToArray()));
+                string dds = new string(File.ReadAllBytes(Path.Combine(folder, "me.dds")).Select(b => (char)b).ToArray());
+                Assert.StartsWith("DDS ", dds);
+                // The cute crop is packed, alone, under the cute world's file name.
+                string pak = new string(File.ReadAllBytes(Path.Combine(folder, "Data.pak")).Select(b => (char)b).ToArray());
+                Assert.Contains("painting02_cute_kickstarter_c.dds", pak);
+                Assert.EndsWith(dds, pak);
                 Assert.Contains("me.png", Ui.ReadUserFile(Path.Combine("portrait", "portrait.xml")));
             });
         }
