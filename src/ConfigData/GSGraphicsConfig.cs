@@ -405,6 +405,7 @@ namespace BravaFen.ConfigData
             int iBitsPerPixel = 32;
 
             int iNumAdapter = 0;
+            int iPrimaryDevice = 0;
 
             while ( !configReader.EndOfStream )
             {
@@ -551,6 +552,14 @@ namespace BravaFen.ConfigData
                         iNumAdapter = iNAValue;
                     }
                 }
+                else if ( elements[ 0 ].ToLower() == "use_primary_device" )
+                {
+                    bool bValue = false;
+                    if ( bool.TryParse( elements[ 1 ], out bValue ) )
+                    {
+                        iPrimaryDevice = bValue ? 1 : 0;
+                    }
+                }
             }
 
             // Both width and height must be positive; otherwise the default mode is chosen. If no
@@ -564,6 +573,7 @@ namespace BravaFen.ConfigData
                 mode.BitsPerPixel = iBitsPerPixel;
                 mode.RefreshRate = iRefreshRate;
                 mode.NumAdapter = iNumAdapter;
+                mode.IsPrimaryDevice = iPrimaryDevice;
                 mode.ConfigureAspectRatio();
 
                 config.m_videoMode = GetValidVideoMode( mode );
@@ -602,7 +612,6 @@ namespace BravaFen.ConfigData
         /// <summary>
         /// FileMode.Create truncates an existing file. Enum and bool values are lowercased to match
         /// what FromIniFile compares against, so a saved file reads back to the same settings.
-        /// use_primary_device is written here but FromIniFile does not read it.
         /// </summary>
         public bool Save( string _filename )
         {

@@ -32,7 +32,9 @@ namespace BravaFen.Tests
         {
             GSGraphicsConfig.InitializeResolutions();
             GSGraphicsConfig config = new GSGraphicsConfig();
-            config.VideoMode = SBVideoMode.Parse("1024x768x32 60 Hz");
+            SBVideoMode mode = SBVideoMode.Parse("1024x768x32 60 Hz");
+            mode.IsPrimaryDevice = 1;
+            config.VideoMode = mode;
             config.FullScreenMode = false;
             config.ParticleQuality = GSGraphicsConfig.eParticleQuality.intermediate;
             config.SelectedDirectX = GSGraphicsConfig.eDirectX.DX9;
@@ -43,6 +45,7 @@ namespace BravaFen.Tests
             Assert.False(read.FullScreenMode);
             Assert.Equal(GSGraphicsConfig.eParticleQuality.intermediate, read.ParticleQuality);
             Assert.Equal(GSGraphicsConfig.eDirectX.DX9, read.SelectedDirectX);
+            Assert.Equal(1, read.VideoMode.IsPrimaryDevice);
         }
 
         [Fact]
