@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using BravaFen.Feedback;
 using BravaFen.UI;
 
 namespace BravaFen
@@ -7,8 +8,9 @@ namespace BravaFen
     internal static class Program
     {
         /// <summary>
-        /// With no argument the launcher opens; -endgame opens the end screen and
-        /// -donate [Default|GOG|GG|Demo_BuyTheGame|CdpPl] the donate screen of that client.
+        /// With no argument the launcher opens; -endgame opens the end screen;
+        /// -donate [Default|GOG|GG|Demo_BuyTheGame|CdpPl] the donate screen of that client;
+        /// -feedback mails the game data with no window and returns when the send ends.
         /// </summary>
         [STAThread]
         private static void Main(string[] _args)
@@ -26,6 +28,11 @@ namespace BravaFen
                     donateForm.ScreenClient = (GSDonateForm.eScreenClient)Enum.Parse(typeof(GSDonateForm.eScreenClient), _args[1]);
                 }
                 Application.Run(donateForm);
+            }
+            else if (_args.Length > 0 && _args[0] == "-feedback")
+            {
+                SBFeedbackManager.Instance = new SBFeedbackManager();
+                SBFeedbackManager.Instance.SubmitFeedback();
             }
             else
             {

@@ -19,6 +19,26 @@ namespace BravaFen.Tests
         }
 
         [Fact]
+        public void FeedbackArgumentOpensNoWindowAndAFailedSendDeletesTheArchiveButKeepsTheMiningEvents()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("config.ini", "width=1280");
+                Ui.WriteUserFile("mining_events_01.txt", "event");
+                Ui.WriteUserFile("game_data.7z", "an earlier archive");
+                bool windowShown = false;
+                // Main without the -feedback branch opens the launcher: it is closed so the test fails, not hangs.
+                using (Ui.WhenShown("GSLauncherForm", form => { windowShown = true; form.Close(); }))
+                {
+                    Ui.Call(typeof(BravaFen.Program), "Main", new object[] { new[] { "-feedback" } });
+                }
+                Assert.False(windowShown);
+                Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "game_data.7z")));
+                Assert.True(File.Exists(Path.Combine(Ui.UserFolder, "mining_events_01.txt")));
+            });
+        }
+
+        [Fact]
         public void PlayAsksForTheUndeterminedDirectXSavesItAndStartsThatGame()
         {
             Ui.Run(() =>
