@@ -171,11 +171,12 @@ namespace BravaFen.ConfigData
 				if (fields[0].ToLower() == "music_volume")
 				{
 					int volume;
-					// INI volumes are whole numbers. A value such as 80.5 fails TryParse, and the
-					// field keeps its earlier value before the scaling below.
+					// INI volumes are whole percentages, turned into fractions here, so
+					// music_volume=80 becomes 0.8. A value such as 80.5 fails TryParse, and the
+					// field keeps its default of 0.5.
 					if(int.TryParse(fields[1], out volume))
 					{
-						ret.m_musicVolume = (float)volume;
+						ret.m_musicVolume = volume / 100.0f;
 					}
 				}
 				else if (fields[0].ToLower() == "sound_volume")
@@ -183,7 +184,7 @@ namespace BravaFen.ConfigData
 					int volume;
 					if (int.TryParse(fields[1], out volume))
 					{
-						ret.m_soundEffectsVolume = (float)volume;
+						ret.m_soundEffectsVolume = volume / 100.0f;
 					}
 				}
 				else if (fields[0].ToLower() == "ambient_volume")
@@ -191,7 +192,7 @@ namespace BravaFen.ConfigData
 					int volume;
 					if (int.TryParse(fields[1], out volume))
 					{
-						ret.m_ambientVolume = (float)volume;
+						ret.m_ambientVolume = volume / 100.0f;
 					}
 				}
 				else if (fields[0].ToLower() == "voice_volume")
@@ -199,7 +200,7 @@ namespace BravaFen.ConfigData
 					int volume;
 					if (int.TryParse(fields[1], out volume))
 					{
-						ret.m_voiceVolume = (float)volume;
+						ret.m_voiceVolume = volume / 100.0f;
 					}
 				}
 				else if (fields[0].ToLower() == "verbosity_volume")
@@ -207,7 +208,7 @@ namespace BravaFen.ConfigData
 					int volume;
 					if (int.TryParse(fields[1], out volume))
 					{
-						ret.m_verbosityVolume = (float)volume;
+						ret.m_verbosityVolume = volume / 100.0f;
 					}
 				}
 				else if(fields[0].ToLower() == "sound_enabled")
@@ -217,7 +218,6 @@ namespace BravaFen.ConfigData
 					{
 						ret.m_soundEnabled = b;
 					}
-					ret.m_soundEnabled = true;
 				}
 				else if (fields[0].ToLower() == "music_style")
 				{
@@ -235,13 +235,6 @@ namespace BravaFen.ConfigData
 
 			}
 
-
-			// These five volumes turn percentages into fractions, so music_volume=80 becomes 0.8.
-			ret.m_musicVolume /= 100.0f;
-			ret.m_soundEffectsVolume /= 100.0f;
-			ret.m_voiceVolume /= 100.0f;
-			ret.m_ambientVolume /= 100.0f;
-			ret.m_verbosityVolume /= 100.0f;
 
 			fs.Close();
 
@@ -288,11 +281,11 @@ namespace BravaFen.ConfigData
 				FileStream fs = new FileStream(_filename, FileMode.Create, FileAccess.Write);
 				StreamWriter sw = new StreamWriter(fs);
 
-				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "music_volume={0}",m_musicVolume));
-				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "sound_volume={0}",m_soundEffectsVolume));
-				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "ambient_volume={0}", m_ambientVolume));
-				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "voice_volume={0}", m_voiceVolume));
-				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "verbosity_volume={0}", m_verbosityVolume));
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "music_volume={0}", (int)Math.Round(m_musicVolume * 100.0f)));
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "sound_volume={0}", (int)Math.Round(m_soundEffectsVolume * 100.0f)));
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "ambient_volume={0}", (int)Math.Round(m_ambientVolume * 100.0f)));
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "voice_volume={0}", (int)Math.Round(m_voiceVolume * 100.0f)));
+				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "verbosity_volume={0}", (int)Math.Round(m_verbosityVolume * 100.0f)));
 				// bool.ToString gives True or False, and it is lowercased to true or false, which
 				// bool.TryParse accepts.
 				sw.WriteLine(string.Format(CultureInfo.InvariantCulture, "sound_enabled={0}", m_soundEnabled.ToString().ToLower()));
@@ -391,7 +384,6 @@ namespace BravaFen.ConfigData
 							m_soundEnabled = !b;
 						}
 					}
-					m_soundEnabled = true;
 				}
 				else if(child.Name == MUSIC_STYLE)
 				{
@@ -420,7 +412,6 @@ namespace BravaFen.ConfigData
 			AddItem(_parentNode, AMBIENT_VOLUME, "FLOAT", m_ambientVolume.ToString(CultureInfo.InvariantCulture));
 			AddItem(_parentNode, VOICE_VOLUME, "FLOAT", m_voiceVolume.ToString(CultureInfo.InvariantCulture));
 			AddItem(_parentNode, VERBOSITY_VOLUME, "FLOAT", m_verbosityVolume.ToString(CultureInfo.InvariantCulture));
-			m_soundEnabled = true;
 			// This is written inverted to match the audio_sound_disabled name, and lowercased to
 			// true or false.
 			AddItem(_parentNode, SOUND_DISABLED, "BOOL", (!m_soundEnabled).ToString(CultureInfo.InvariantCulture).ToLower());

@@ -558,7 +558,7 @@ namespace BravaFen.ConfigData
                     {
                         eButton eB = (eButton)result;
                         int buttonIndex = -1;
-                        int.TryParse(strButtonIndex, out buttonIndex);
+                        if (!int.TryParse(strButtonIndex, out buttonIndex)) buttonIndex = -1;
                         m_controllerButtonsMapping[eB] = buttonIndex;
                     }
                 }
@@ -572,7 +572,7 @@ namespace BravaFen.ConfigData
                     {
                         eAnalogControl eB = (eAnalogControl)result;
                         int axisIndex = -1;
-                        int.TryParse(strAxisIndex, out axisIndex);
+                        if (!int.TryParse(strAxisIndex, out axisIndex)) axisIndex = -1;
                         m_controllerAxisMapping[eB] = axisIndex;
                     }
                 }
@@ -1216,7 +1216,7 @@ namespace BravaFen.ConfigData
             xmldoc.XmlResolver = null;
             xmldoc.Load(_filename);
 
-            XmlNode xmlNode = xmldoc.FirstChild;
+            XmlNode xmlNode = xmldoc.DocumentElement;
             if (xmlNode == null)
             {
                 return;

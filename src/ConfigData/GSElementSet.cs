@@ -56,7 +56,7 @@ namespace BravaFen.ConfigData
                     target = "button";
 
                 // A node and its attributes are created only when the element has none yet. The
-                // writes below look attributes up by name on that node.
+                // writes below set attributes by name on that node.
                 if (Node == null)
                 {
                     XmlDocument xmlDoc = _parentNode.OwnerDocument;
@@ -79,15 +79,18 @@ namespace BravaFen.ConfigData
                     }
                 }
 
-                // Perform the update
-                Node.Attributes["type"].Value = ElementType.ToString();
-                Node.Attributes[target].Value = Button;
+                // Perform the update. SetAttribute adds an attribute that a loaded node lacks, and
+                // the binding under the other name is dropped, since FromXml prefers "button".
+                XmlElement element = (XmlElement)Node;
+                element.SetAttribute("type", ElementType.ToString());
+                element.SetAttribute(target, Button);
+                element.RemoveAttribute(target == "control" ? "button" : "control");
                 // bool.ToString gives "True" or "False". FromXml lower-cases the value before
                 // comparing, so it reads back.
-                Node.Attributes["active"].Value = Active.ToString();
+                element.SetAttribute("active", Active.ToString());
 
                 if (ElementType == ElementType.analog)
-                    Node.Attributes["trigger_value"].Value = Trigger.ToString(CultureInfo.InvariantCulture);
+                    element.SetAttribute("trigger_value", Trigger.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -263,7 +266,7 @@ namespace BravaFen.ConfigData
                 m_xmlNode.Attributes.Append(att);
             }
 
-            m_xmlNode.Attributes["name"].Value = m_name;
+            ((XmlElement)m_xmlNode).SetAttribute("name", m_name);
 
             foreach (SBElement element in m_elements)
             {

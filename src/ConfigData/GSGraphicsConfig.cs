@@ -595,7 +595,7 @@ namespace BravaFen.ConfigData
         {
             try
             {
-                FileStream configfile = new FileStream( _filename, FileMode.OpenOrCreate, FileAccess.Write );
+                FileStream configfile = new FileStream( _filename, FileMode.Create, FileAccess.Write );
                 StreamWriter configWriter = new StreamWriter( configfile );
 
                 configWriter.WriteLine( string.Format( "selected_dx={0}", m_selectedDirectX.ToString().ToLower() ) );

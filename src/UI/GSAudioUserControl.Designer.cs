@@ -68,7 +68,7 @@ namespace BravaFen.UI
             m_config.AmbientVolume = trackBarAmbientVolume.Value / 100.0f;
             m_config.VoiceVolume = m_voiceVolumeTrackBar.Value / 100.0f;
             m_config.VerbosityVolume = m_verbositySlider.Value / 100.0f;
-            m_config.SoundEnabled = true;
+            m_config.SoundEnabled = !m_soundCheckbox.Checked;
             m_config.MusicStyle = GSAudioConfig.eMusicStyle.Both;
         }
 

@@ -46,6 +46,47 @@ namespace BravaFen.Tests
             Assert.Equal(GSGraphicsConfig.eParticleQuality.intermediate, read.ParticleQuality);
             Assert.Equal(GSGraphicsConfig.eDirectX.DX9, read.SelectedDirectX);
             Assert.Equal(1, read.VideoMode.IsPrimaryDevice);
+            Assert.True(config.SaveOnlyDirectX(path));
+            Assert.Equal(new[] { "selected_dx=dx9" }, File.ReadAllLines(path));
+        }
+
+        [Fact]
+        public void AudioconfigIniReadsBackWhatItSaved()
+        {
+            GSAudioConfig config = new GSAudioConfig { MusicVolume = 0.3f, AmbientVolume = 0.8f, SoundEnabled = false };
+            string path = Scratch("audioconfig.ini");
+            Assert.True(config.Save(path));
+            GSAudioConfig read = GSAudioConfig.FromIniFile(path);
+            Assert.Equal(0.3f, read.MusicVolume);
+            Assert.Equal(0.8f, read.AmbientVolume);
+            Assert.False(read.SoundEnabled);
+        }
+
+        [Fact]
+        public void ALoadedElementSetLackingAttributesIsWrittenBackWhole()
+        {
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            document.LoadXml("<Inputs><ElementSet><Element type=\"analog\" button=\"ANALOGCONTROL_LEFT_THUMB_X\" /></ElementSet></Inputs>");
+            GSElementSet set = GSElementSet.FromXml(document.DocumentElement.FirstChild);
+            set.Elements[0].Button = "ANALOGCONTROL_RIGHT_THUMB_X";
+            set.UpdateXml(document.DocumentElement);
+            GSElementSet read = GSElementSet.FromXml(document.DocumentElement.FirstChild);
+            Assert.Equal("", read.Name);
+            Assert.Equal("ANALOGCONTROL_RIGHT_THUMB_X", read.Elements[0].Button);
+            Assert.Equal(0.5f, read.Elements[0].Trigger);
+        }
+
+        [Fact]
+        public void AControllerMappingFileWithADeclarationIsLoaded()
+        {
+            Ui.Run(() =>
+            {
+                GSControlsConfig.Initialize();
+                GSControlsConfig config = new GSControlsConfig();
+                config.LoadControllerMapping(Scratch("mapping.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>",
+                                                     "<Inputs><Controller><Button name=\"BUTTON_A\" button_index=\"3\" /></Controller></Inputs>"));
+                Assert.Equal(3, Ui.Get<System.Collections.Generic.Dictionary<GSControlsConfig.eButton, int>>(config, "m_controllerButtonsMapping")[GSControlsConfig.eButton.BUTTON_A]);
+            });
         }
 
         [Fact]

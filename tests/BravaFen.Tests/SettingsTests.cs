@@ -49,10 +49,12 @@ namespace BravaFen.Tests
                 GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
                 Ui.Get<TrackBar>(page, "m_volumeTrackBar").Value = 80;
                 Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value = 20;
+                Ui.Get<CheckBox>(page, "m_soundCheckbox").Checked = true;
                 Ui.Save(form, DialogResult.OK);
                 string profile = Ui.ReadUserFile("profile.dat");
                 Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.8\" />", profile);
                 Assert.Contains("<audio_sound_volume type=\"FLOAT\" value=\"0.2\" />", profile);
+                Assert.Contains("<audio_sound_disabled type=\"BOOL\" value=\"true\" />", profile);
             });
         }
 
@@ -61,14 +63,17 @@ namespace BravaFen.Tests
         {
             Ui.Run(() =>
             {
-                Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70", "verbosity_volume=60");
+                Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70", "verbosity_volume=60", "sound_enabled=false");
                 GSMainForm form = Ui.OpenSettings();
                 Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.3\" />", Ui.ReadUserFile("profile.dat"));
                 Assert.Contains("<audio_vo_probability type=\"FLOAT\" value=\"0.6\" />", Ui.ReadUserFile("profile.dat"));
+                // A volume the old file lacks keeps its default.
+                Assert.Contains("<audio_ambient_volume type=\"FLOAT\" value=\"0.5\" />", Ui.ReadUserFile("profile.dat"));
                 Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "audioconfig.ini")));
                 GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
                 Assert.Equal(70, Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value);
                 Assert.Equal(60, Ui.Get<TrackBar>(page, "m_verbositySlider").Value);
+                Assert.True(Ui.Get<CheckBox>(page, "m_soundCheckbox").Checked);
             });
         }
 
