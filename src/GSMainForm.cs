@@ -225,7 +225,7 @@ namespace BravaFen
         protected override void OnClosing(CancelEventArgs e)
         {
             if (!m_savedBeforeClosing &&
-                (m_graphicsUserControl.Modified || m_audioUserControl.Modified || m_controlsUserControl.Modified || m_portraitConfigUserControl.Modified))
+                (m_graphicsUserControl.Modified || m_audioUserControl.Modified || m_controlsUserControl.Modified || m_portraitConfigUserControl.Modified || m_costumesUserControl.Modified))
             {
                 DialogResult res = DisplayMessageBox(Properties.Resources.Save_Before_Close,
                                                     GSMainForm.DEFAULT_GAME_NAME,
@@ -566,7 +566,7 @@ namespace BravaFen
 
         /// <summary>
         /// Always sets all four fields. Missing or unparseable booleans stay false, and a missing
-        /// mode stays AUTO_TWO.
+        /// or unknown mode stays AUTO_TWO.
         /// </summary>
         private void ReadOldInputConfigFile(ref InputConfigInfo config)
         {
@@ -624,7 +624,11 @@ namespace BravaFen
                 value = ReadTaggedValue(lines, inputModeKeyWord);
                 if (string.IsNullOrEmpty(value) == false)
                 {
-                    inputMode = (GSControlsConfig.eInputGameMode)Enum.Parse(typeof(GSControlsConfig.eInputGameMode), value, true);
+                    GSControlsConfig.eInputGameMode parsedMode;
+                    if (Enum.TryParse(value, true, out parsedMode))
+                    {
+                        inputMode = parsedMode;
+                    }
                 }
             }
             config.InputConfigFile = inputName;
@@ -743,9 +747,9 @@ namespace BravaFen
 
         /// <summary>
         /// One-time migration to profile.dat, run only when that file is absent. Audio comes from
-        /// the old ini file, and input options are written from the controls page into the new
-        /// node. The old audio ini is deleted after the save attempt. Whether or not migration ran,
-        /// audio is always reloaded from profile.dat at the end.
+        /// the old ini file, and input options from inputconfig.ini, both written into the new
+        /// node. The old audio ini is deleted once the save succeeds; a failed save keeps it and
+        /// the audio read from it. Otherwise audio is reloaded from profile.dat at the end.
         /// </summary>
         private void ManageNewFormatLoading()
         {
@@ -764,17 +768,22 @@ namespace BravaFen
                 InputConfigInfo inputConfigInfo = new InputConfigInfo();
                 ReadOldInputConfigFile(ref inputConfigInfo);
 
-                //save new format
+                //save new format, with the input options just read: the controls page is not set
+                //up yet
                 XmlNode node = ReadConfigFileNewFormat(ConfigFileNewFormat);
                 SaveAudioConfigToXmlNode(node);
-                InputConfigToXmlNode(node);
-                SaveInputConfig();
+                AddXmlConfigItem(node, "input_input_mode", "STRING", inputConfigInfo.InputMode);
+                AddXmlConfigItem(node, "input_force_feedback", "BOOL", inputConfigInfo.ForceFeedback.ToString().ToLower());
+                AddXmlConfigItem(node, "input_swap_stick", "BOOL", inputConfigInfo.SwapStick.ToString().ToLower());
+                AddXmlConfigItem(node, "input_input_config", "STRING", inputConfigInfo.InputConfigFile);
                 try
                 {
                     node.OwnerDocument.Save(ConfigFileNewFormat);
                 }
                 catch (Exception)
                 {
+                    // The old audio file stays for the next try, and the audio read from it is used.
+                    return;
                 }
 
                 //Delete old audio config file
@@ -1259,8 +1268,8 @@ namespace BravaFen
         /// Returns Cancel only when the user cancels one of the prompts. Otherwise it returns OK
         /// even after a partial save, so Save &amp; Close still closes. UpdateConfig must run first
         /// so the config objects hold the values shown in the pages. The success message appears
-        /// only when every step reported success; a failed profile.dat save is swallowed and does
-        /// not clear that result.
+        /// only when every step reported success; a failed profile.dat save is swallowed but
+        /// clears that result.
         /// </summary>
         private DialogResult TrySaveSettings(bool _bClosing)
         {
@@ -1340,7 +1349,7 @@ namespace BravaFen
                 if (bSaveInputFile)
                 {
                     InputConfigToXmlNode(node);
-                    SaveInputConfig();
+                    bResultSaveOK &= SaveInputConfig();
 
                     m_controlsUserControl.Modified = false;
                 }
@@ -1353,6 +1362,7 @@ namespace BravaFen
                 }
                 catch (Exception)
                 {
+                    bResultSaveOK = false;
                 }
             }
             else

@@ -165,9 +165,8 @@ namespace BravaFen.Tests
                 Ui.Get<RadioButton>(page, "radioButtonCustomLayout").Checked = true;
                 PressKeyIn(Box(page, GSControlsConfig.eGameControls.Left, 1), "s");
                 Assert.Equal("", Box(page, GSControlsConfig.eGameControls.Jump, 0).Text);
-                string before = Ui.ReadUserFile("user_input.xml");
                 Assert.Equal(Properties.Resources.Controls_Settings_Invalid_Not_Saved, Ui.Save(form, DialogResult.OK, DialogResult.OK)[0]);
-                Assert.Equal(before, Ui.ReadUserFile("user_input.xml"));
+                Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "user_input.xml")));
             });
         }
 

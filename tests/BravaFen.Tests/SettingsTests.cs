@@ -78,6 +78,21 @@ namespace BravaFen.Tests
         }
 
         [Fact]
+        public void FirstRunMovesTheOldInputOptionsIntoProfileDatAndAnUnknownModeFallsBack()
+        {
+            Ui.Run(() =>
+            {
+                Ui.WriteUserFile("inputconfig.ini", "InputConfig=input_KeyboardLayout1.xml", "SwapSticks=True", "InputMode=OLD_MODE");
+                GSMainForm form = Ui.OpenSettings();
+                Assert.Contains("<input_swap_stick type=\"BOOL\" value=\"true\" />", Ui.ReadUserFile("profile.dat"));
+                GSControlsUserControl page = Page<GSControlsUserControl>(form, "m_controlsUserControl");
+                Assert.True(page.SwapStickEnabled);
+                Assert.Equal(GSControlsConfig.eInputGameMode.AUTO_TWO, page.InputGameMode);
+                Assert.Equal("input_KeyboardLayout1.xml", page.SelectedPredefinedLayout.Filename);
+            });
+        }
+
+        [Fact]
         public void SaveAndCloseSavesThenClosesWithoutAskingAgain()
         {
             Ui.Run(() =>

@@ -89,7 +89,13 @@ namespace BravaFen.Tests
                     ComboBox costumes = Ui.Get<ComboBox>(Ui.Get<GSCostumesUserControl>(form, "m_costumesUserControl"), "comboBoxCostumes");
                     Assert.Equal(new[] { Properties.Resources.Original, Properties.Resources.LinkCrow }, costumes.Items.Cast<string>());
                     costumes.SelectedItem = Properties.Resources.LinkCrow;
-                    Ui.Save(form, DialogResult.OK);
+                    // Closing asks to save the changed costume, and Yes saves it.
+                    List<string> messages = new List<string>();
+                    using (Ui.Answer(messages, DialogResult.Yes, DialogResult.OK))
+                    {
+                        form.Close();
+                    }
+                    Assert.Equal(Properties.Resources.Save_Before_Close, messages[0]);
                     Assert.Contains("giana_costume=LinkCrow", Ui.ReadUserFile("unlockconfig.ini"));
                 }
                 finally
