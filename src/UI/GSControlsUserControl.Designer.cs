@@ -17,6 +17,14 @@ namespace BravaFen.UI
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                m_timer.Dispose();
+                m_controllerStatusTimer.Dispose();
+                m_editToolTip.Dispose();
+                m_saveToolTip.Dispose();
+                m_removeToolTip.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -301,8 +309,8 @@ namespace BravaFen.UI
         private Dictionary<string, GSControlLayout> m_controlLayouts = new Dictionary<string, GSControlLayout>();
         private GSControlLayout m_customLayout = new GSControlLayout(null, false);
         private GSControlLayout m_defaultLayout = null;
-        private string m_inputLayoutsPath = Environment.SpecialFolder.Personal.ToString();
-        private string m_userInputLayoutPath = Environment.SpecialFolder.Personal.ToString();
+        private string m_inputLayoutsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+        private string m_userInputLayoutPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
         private bool m_duplcatesAllowed = false;
         private Button m_resetDefaultButton;
         private Timer m_controllerStatusTimer = new Timer();
@@ -564,7 +572,7 @@ namespace BravaFen.UI
                 int nIdx = 0;
                 foreach (string name in comboBoxPredefinedLayouts.Items)
                 {
-                    if (name == layout.Config.Name)
+                    if (m_controlLayouts[name] == layout)
                     {
                         comboBoxPredefinedLayouts.SelectedIndex = nIdx;
                         radioButtonPredefinedLayout.Checked = true;
@@ -582,10 +590,19 @@ namespace BravaFen.UI
             BravaFen.UIController.GSGamepadUIControlHandler handlerSave = GSLauncherForm.Instance.GamepadUIControlHandler;
             BravaFen.UIController.IGSUIControlerMessageReceiver messageReceiverSave = handlerSave.MessageReceiver;
 
-            BravaFen.UI.GSControlGameControllerSetup dialog = new BravaFen.UI.GSControlGameControllerSetup();
-            handlerSave.MessageReceiver = dialog;
-            DialogResult dialogResult = dialog.ShowDialog();
-            handlerSave.MessageReceiver = messageReceiverSave;
+            DialogResult dialogResult;
+            using (BravaFen.UI.GSControlGameControllerSetup dialog = new BravaFen.UI.GSControlGameControllerSetup())
+            {
+                handlerSave.MessageReceiver = dialog;
+                try
+                {
+                    dialogResult = dialog.ShowDialog();
+                }
+                finally
+                {
+                    handlerSave.MessageReceiver = messageReceiverSave;
+                }
+            }
             if (GSLauncherForm.Instance.BigPictureModeEnabled)
             {
                 BravaFen.UIController.GSUIController.Instance.Start();

@@ -37,8 +37,10 @@ namespace BravaFen.UI
 
             string strInitCulture = GetCultureDisplayName(culture);
             // The name always matches an item, because the chosen culture is either in the list or
-            // en-US. Setting it raises SelectedIndexChanged, which sets Modified.
+            // en-US. Setting it raises SelectedIndexChanged, which sets Modified; this is not a
+            // change by the user, so Modified is cleared again.
             comboBoxLanguage.SelectedItem = strInitCulture;
+            m_modified = false;
         }
 
         /// <summary>
@@ -144,6 +146,7 @@ namespace BravaFen.UI
                 {
                     // A value that is not a string reads as null and is ignored.
                     strLanguage = subKey.GetValue("Locale", null) as string;
+                    subKey.Close();
                 }
 
                 if (!string.IsNullOrEmpty(strLanguage))

@@ -478,9 +478,9 @@ namespace BravaFen.UI
             string selecteddirectx = comboBoxDirectX.SelectedItem as string;
             if (string.IsNullOrEmpty(selecteddirectx))
             {
-                // Relies on the DX11 entry, which InitTextMapping adds only when IsWinXP()
-                // returned 0 without throwing.
-                comboBoxDirectX.SelectedItem = m_directXTextDict[GSGraphicsConfig.eDirectX.DX11];
+                // InitTextMapping adds the DX11 entry only when IsWinXP() returned 0 without
+                // throwing; otherwise DX9 is the only choice.
+                comboBoxDirectX.SelectedItem = m_directXTextDict.ContainsKey(GSGraphicsConfig.eDirectX.DX11) ? m_directXTextDict[GSGraphicsConfig.eDirectX.DX11] : m_directXTextDict[GSGraphicsConfig.eDirectX.DX9];
                 m_modified = true;
             }
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using System.Resources;
@@ -406,6 +407,10 @@ namespace BravaFen.UI
             m_textBoxes.Clear();
             // Rebuilding discards the current boxes. Any text not yet stored by UpdateConfig is
             // lost, and each property setter that calls this triggers that loss.
+            foreach (Control control in Controls.Cast<Control>().ToArray())
+            {
+                if (control != m_label) control.Dispose();
+            }
             Controls.Clear();
             
             // Add label displaying the name
@@ -1082,7 +1087,7 @@ namespace BravaFen.UI
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_BACKSLASH:
                     {
-                        return Keys.OemBackslash;
+                        return Keys.OemPipe;
                     }
                 case GSControlsConfig.eSBInput.SB_KEY_Z:
                     {
