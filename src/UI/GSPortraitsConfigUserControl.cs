@@ -68,7 +68,7 @@ namespace BravaFen.UI
         /// <summary>
         /// With neither picture chosen, any existing Data.pak is deleted and the call succeeds; a
         /// failed delete is ignored. Otherwise the DDS files are copied under textures\Dungeon,
-        /// listed and packed. Returns false only when PackFile reports an error.
+        /// listed and packed. Returns false when PackFile reports an error or throws.
         /// </summary>
         public bool UpdateConfig()
         {
@@ -91,7 +91,7 @@ namespace BravaFen.UI
 
             string destinationPath = @"textures\Dungeon\";
             // Copy the file to the current Working dir
-            if (!System.IO.Directory.Exists(@"textures\Dungeon"))
+            if (!System.IO.Directory.Exists(System.IO.Path.Combine(m_portraitWorkingDirectory, destinationPath)))
             {
                 // Create the directory
                 System.IO.Directory.CreateDirectory(System.IO.Path.Combine(m_portraitWorkingDirectory, destinationPath));
@@ -142,7 +142,8 @@ namespace BravaFen.UI
             }
             catch (System.Exception)
             {
-                // Ignore
+                // No package was produced, so the config keeps its pictures.
+                return false;
             }
 
             // At that point, everyting should have worked
@@ -204,6 +205,8 @@ namespace BravaFen.UI
                         System.Windows.Forms.MessageBox.Show(e.Message + "\n" + e.StackTrace);
                         string errorMessage = BravaFen.Properties.Resources.FailedToConvertToDDS;
                         System.Windows.Forms.MessageBox.Show(errorMessage);
+                        bitmapPicture.UnlockBits(data);
+                        ctrl.Dispose();
                         return;
                     }
                     bitmapPicture.UnlockBits(data);
@@ -252,6 +255,7 @@ namespace BravaFen.UI
                     _bitmap = null;
                 }
             }
+            ctrl.Dispose();
         }
 
         /// <summary>
@@ -290,18 +294,20 @@ namespace BravaFen.UI
                 m_darkInfo = new GSPictureInfo();
                 m_darkInfo.World = GSPortraitConfig.ePictureWorld.Dark;
             }
-            m_cuteBitmap = GetBitmapFromPictureInfo(m_cuteInfo);
+            // The previous config's bitmaps are released, and a slot without a picture shows the
+            // prompt again.
             if (m_cuteBitmap != null)
             {
-                buttonChangeCute.BackgroundImage = m_cuteBitmap;
-                buttonChangeCute.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+                m_cuteBitmap.Dispose();
             }
-            m_darkBitmap = GetBitmapFromPictureInfo(m_darkInfo);
+            m_cuteBitmap = GetBitmapFromPictureInfo(m_cuteInfo);
+            ApplyPictureOnButton(buttonChangeCute, m_cuteBitmap);
             if (m_darkBitmap != null)
             {
-                buttonChangeDark.BackgroundImage = m_darkBitmap;
-                buttonChangeDark.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+                m_darkBitmap.Dispose();
             }
+            m_darkBitmap = GetBitmapFromPictureInfo(m_darkInfo);
+            ApplyPictureOnButton(buttonChangeDark, m_darkBitmap);
         }
 
         private System.Drawing.Bitmap GetBitmapFromPictureInfo(GSPictureInfo _pictureInfo)
@@ -313,10 +319,12 @@ namespace BravaFen.UI
                 {
                     try
                     {
-                        // GDI+ keeps the file open while the bitmap lives. The cast gives null for
-                        // images that are not bitmaps.
-                        System.Drawing.Bitmap image = System.Drawing.Image.FromFile(path) as System.Drawing.Bitmap;
-                        return image;
+                        // GDI+ keeps the file open while the loaded image lives, so a copy is
+                        // returned and the file is released: a later save may overwrite it.
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(path))
+                        {
+                            return new System.Drawing.Bitmap(image);
+                        }
                     }
                     catch (System.Exception)
                     {

@@ -62,6 +62,12 @@ namespace BravaFen.UI
             {
                 components.Dispose();
             }
+            // The picture being edited holds its file open; the result in SelectedPicture is the
+            // caller's and stays.
+            if (disposing && (m_bitmap != null))
+            {
+                m_bitmap.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -303,6 +309,7 @@ namespace BravaFen.UI
             tempPosY.X -= diff;
             _graphics.DrawLine(pen, cornerPos, tempPosX);
             _graphics.DrawLine(pen, cornerPos, tempPosY);
+            pen.Dispose();
         }
 
         /// <summary>
@@ -375,6 +382,7 @@ namespace BravaFen.UI
                     pictureBox1.Invalidate();
                 }
             }
+            openFile.Dispose();
         }
 
         /// <summary>
@@ -559,10 +567,10 @@ namespace BravaFen.UI
                     // Restrict to fit within picture area
                     float   minimumAmount = 5.0f / scalingFactor;
 
-                    // Caps the width at the full picture width.
-                    if (newCorner.X - m_selectedPictureArea.X > m_transformHelper.PictureSize.Width)
+                    // Caps the corner at the picture's right edge.
+                    if (newCorner.X > m_transformHelper.PictureSize.Width)
                     {
-                        newCorner.X = m_selectedPictureArea.X + m_transformHelper.PictureSize.Width;
+                        newCorner.X = m_transformHelper.PictureSize.Width;
                     }
                     // Checked after the cap, so the minimum wins on a very small picture; Ceiling
                     // keeps the width at or above minimumAmount, so a minimum of 12.5 gives 13.
@@ -572,9 +580,9 @@ namespace BravaFen.UI
                     }
 
                     // Same limits for the height.
-                    if (newCorner.Y - m_selectedPictureArea.Y > m_transformHelper.PictureSize.Height)
+                    if (newCorner.Y > m_transformHelper.PictureSize.Height)
                     {
-                        newCorner.Y = m_selectedPictureArea.Y + m_transformHelper.PictureSize.Height;
+                        newCorner.Y = m_transformHelper.PictureSize.Height;
                     }
                     if (newCorner.Y - m_selectedPictureArea.Y < minimumAmount)
                     {
@@ -651,6 +659,10 @@ namespace BravaFen.UI
             // The picture is drawn only in Paint, never through Image, so clearing m_bitmap is
             // what empties the box; with no bitmap OK no longer builds a texture, and the
             // selection area and filename are left as they were.
+            if (m_bitmap != null)
+            {
+                m_bitmap.Dispose();
+            }
             m_bitmap = null;
             pictureBox1.Image = null;
 

@@ -44,6 +44,7 @@ namespace BravaFen.Tests
             {
                 string picture = Path.Combine(Ui.GameFolder, "me.png");
                 using (Bitmap bitmap = new Bitmap(80, 60)) { bitmap.Save(picture); }
+                Rectangle cropped = Rectangle.Empty;
                 GSMainForm form = Ui.OpenSettings();
                 Ui.Call(form, "ActivatePortraitPage", true);
                 Ui.Get<TabControl>(form, "m_tabControl").SelectedTab = Ui.Get<TabPage>(form, "m_portraitPage");
@@ -57,11 +58,22 @@ namespace BravaFen.Tests
                 using (Ui.WhenShown("GSTextureToolUserControl", tool =>
                 {
                     Ui.Get<Button>(tool, "buttonSelectImage").PerformClick();
+                    // A small area at the bottom right, dragged far out by its corner, stays inside the picture.
+                    GSTextureToolUserControl crop = (GSTextureToolUserControl)tool;
+                    crop.SelectedPictureArea = new Rectangle(40, 20, 30, 30);
+                    Rectangle drawn = Ui.Get<GSPictureTransformHelper>(tool, "m_transformHelper").GetDrawingRectangleFromPictureRectangle(crop.SelectedPictureArea);
+                    MouseEventArgs atCorner = new MouseEventArgs(MouseButtons.Left, 1, drawn.Right, drawn.Bottom, 0);
+                    Ui.Call(tool, "pictureBox1_MouseDown", null, atCorner);
+                    Ui.Call(tool, "pictureBox1_MouseMove", null, atCorner);
+                    Ui.Call(tool, "pictureBox1_MouseMove", null, new MouseEventArgs(MouseButtons.Left, 1, drawn.Right + 400, drawn.Bottom + 400, 0));
+                    Ui.Call(tool, "pictureBox1_MouseUp", null, atCorner);
+                    cropped = crop.SelectedPictureArea;
                     Ui.Get<Button>(tool, "button1").PerformClick();
                 }))
                 {
                     Ui.Get<Button>(page, "buttonChangeCute").PerformClick();
                 }
+                Assert.True(new Rectangle(0, 0, 80, 60).Contains(cropped), cropped.ToString());
                 Assert.Equal(new[] { Properties.Resources.Settings_Saved_Successfull }, Ui.Save(form, DialogResult.OK));
                 string folder = Ui.Get<string>(page, "m_portraitWorkingDirectory");
                 string dds = new string(File.ReadAllBytes(Path.Combine(folder, "me.dds")).Select(b => (char)b).ToArray());
