@@ -42,17 +42,18 @@ namespace BravaFen.Feedback {
 
             /// <summary>
             /// The mail is sent even when archiving fails, with the error code in hex added to the
-            /// body instead of the attachment. Mining event files are deleted only after a send
-            /// succeeds, so a failed send keeps them. Exceptions from sending are swallowed.
+            /// body instead of the attachment. Mining event files are deleted only after a send with
+            /// the archive attached succeeds, so a failed send or archive keeps them. Exceptions
+            /// from sending are swallowed.
             /// </summary>
             internal void SubmitFeedback() {
                 m_archiveFile = Path.Combine(m_gameDataPath, "game_data.7z");
                 MWRESULT archiveResult = CreateGameDataArchive(m_archiveFile, out m_aMiningEventFiles);
 
 
+                System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
                 try {
                     System.Net.Mail.Attachment data = null;
-                    System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
                     mail.From = new System.Net.Mail.MailAddress("feedback.sender@mail.example");
                     mail.To.Add("feedback.receiver@mail.example");
                     mail.Subject = "DEMO_IMPROVEMENT_MAIL";
@@ -69,9 +70,12 @@ namespace BravaFen.Feedback {
                     smtpServer.Credentials = new System.Net.NetworkCredential("feedback.sender@mail.example", "SMTP_PASSWORD");
                     smtpServer.EnableSsl = true;
                     smtpServer.Send(mail);
-                    m_bCleanMiningFiles = true;
+                    m_bCleanMiningFiles = (data != null);
                 } catch (Exception) {
                     //Error occured
+                } finally {
+                    // Releases the attachment, so the archive can be deleted.
+                    mail.Dispose();
                 }
                 DoCleanup();
             }
