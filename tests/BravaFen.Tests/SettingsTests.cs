@@ -65,10 +65,11 @@ namespace BravaFen.Tests
             {
                 Ui.WriteUserFile("audioconfig.ini", "music_volume=30", "sound_volume=70", "verbosity_volume=60", "sound_enabled=false");
                 GSMainForm form = Ui.OpenSettings();
-                Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.3\" />", Ui.ReadUserFile("profile.dat"));
-                Assert.Contains("<audio_vo_probability type=\"FLOAT\" value=\"0.6\" />", Ui.ReadUserFile("profile.dat"));
+                string profile = Ui.ReadUserFile("profile.dat");
+                Assert.Contains("<audio_music_volume type=\"FLOAT\" value=\"0.3\" />", profile);
+                Assert.Contains("<audio_vo_probability type=\"FLOAT\" value=\"0.6\" />", profile);
                 // A volume the old file lacks keeps its default.
-                Assert.Contains("<audio_ambient_volume type=\"FLOAT\" value=\"0.5\" />", Ui.ReadUserFile("profile.dat"));
+                Assert.Contains("<audio_ambient_volume type=\"FLOAT\" value=\"0.5\" />", profile);
                 Assert.False(File.Exists(Path.Combine(Ui.UserFolder, "audioconfig.ini")));
                 GSAudioUserControl page = Page<GSAudioUserControl>(form, "m_audioUserControl");
                 Assert.Equal(70, Ui.Get<TrackBar>(page, "m_effectsVolumeTrackBar").Value);
