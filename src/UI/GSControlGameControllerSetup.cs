@@ -127,15 +127,15 @@ namespace BravaFen.UI
 			// Calibration: inputs must be released within 1 s, then within 3 more seconds after
 			// the message. If they are still held, the player may cancel or go on with the warning
 			// shown.
-			bool flag = WaitForInputRelease(1.0);
-			if (!flag)
+			bool released = WaitForInputRelease(1.0);
+			if (!released)
 			{
 				string text = Properties.Resources.Calibrating_Controller;
 				DisplayMessageBox(text, GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OK, MessageBoxIcon.None);
-				if (!flag)
+				if (!released)
 				{
-					flag = WaitForInputRelease(3.0);
-					if (!flag)
+					released = WaitForInputRelease(3.0);
+					if (!released)
 					{
 						text = Properties.Resources.Calibrating_ControllerFailed;
 						DialogResult dialogResult = DisplayMessageBox(text, GSMainForm.DEFAULT_GAME_NAME, MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
@@ -144,13 +144,12 @@ namespace BravaFen.UI
 							Close();
 							return;
 						}
-						short _value = 0;
-						int currentPressedAxis = GetCurrentPressedAxis(ref _value);
-						int num = _value;
+						short axisValue = 0;
+						int currentPressedAxis = GetCurrentPressedAxis(ref axisValue);
 						// An axis still resting beyond 8192, a quarter of full scale, after
 						// calibration fails is never captured as an input and is ignored by
 						// release waits.
-						if (currentPressedAxis != -1 && Math.Abs(num) > 8192)
+						if (currentPressedAxis != -1 && Math.Abs((int)axisValue) > 8192)
 						{
 							m_inputToIgnore = currentPressedAxis;
 						}
@@ -170,10 +169,10 @@ namespace BravaFen.UI
 		protected override void OnClosed(EventArgs e)
 		{
 			m_timer.Dispose();
-			foreach (GSDisplayInputEntry value in m_inputsDisplayEntries.Values)
+			foreach (GSDisplayInputEntry entry in m_inputsDisplayEntries.Values)
 			{
-				value.m_textbox.Click -= On_Textbox_Click;
-				value.m_textbox.KeyDown -= On_Textbox_KeyDown;
+				entry.m_textbox.Click -= On_Textbox_Click;
+				entry.m_textbox.KeyDown -= On_Textbox_KeyDown;
 			}
 			m_inputsDisplayEntries.Clear();
 			base.OnClosed(e);
@@ -273,12 +272,12 @@ namespace BravaFen.UI
 		private void On_Textbox_Click(object sender, EventArgs e)
 		{
 			TextBox textbox = sender as TextBox;
-			int num = FindEntryIndex(textbox);
-			if (num >= 0)
+			int entryIndex = FindEntryIndex(textbox);
+			if (entryIndex >= 0)
 			{
 				// Capture continues from the clicked entry, not from the next one in order.
 				DeactivateEntry(m_currentMappedButtonIndex);
-				m_currentMappedButtonIndex = num;
+				m_currentMappedButtonIndex = entryIndex;
 				ActivateCurrentEntry();
 			}
 		}
@@ -324,36 +323,36 @@ namespace BravaFen.UI
 
 		private void FillView()
 		{
-			int num = 30;
-			int num2 = 80;
+			int xPosition = 30;
+			int yPosition = 80;
 			// Rows are 35 px apart from y = 80, so with 4 axes and 10 buttons the last row sits at
 			// 535 and the buttons go at 570.
 			foreach (object item in m_inputsToConfigure)
 			{
 				int mappedInputForInput = GetMappedInputForInput360(item);
 				m_controllerInputIndexes[item] = mappedInputForInput;
-				GSDisplayInputEntry gSDisplayInputEntry = CreateDisplayEntry(num, num2, item);
-				SetEntryInputIndex(gSDisplayInputEntry, item, mappedInputForInput);
-				m_inputsDisplayEntries.Add(item, gSDisplayInputEntry);
-				AddEntryControls(gSDisplayInputEntry);
-				gSDisplayInputEntry.m_textbox.Click += On_Textbox_Click;
-				gSDisplayInputEntry.m_textbox.KeyDown += On_Textbox_KeyDown;
-				num2 += 35;
+				GSDisplayInputEntry entry = CreateDisplayEntry(xPosition, yPosition, item);
+				SetEntryInputIndex(entry, item, mappedInputForInput);
+				m_inputsDisplayEntries.Add(item, entry);
+				AddEntryControls(entry);
+				entry.m_textbox.Click += On_Textbox_Click;
+				entry.m_textbox.KeyDown += On_Textbox_KeyDown;
+				yPosition += 35;
 			}
-			buttonRestart.Location = new Point(num + 150, num2);
-			buttonRestoreDefaults.Location = new Point(num + 150, num2 + buttonRestart.Height + 5);
+			buttonRestart.Location = new Point(xPosition + 150, yPosition);
+			buttonRestoreDefaults.Location = new Point(xPosition + 150, yPosition + buttonRestart.Height + 5);
 		}
 
 		private int FindEntryIndex(TextBox _textbox)
 		{
-			int num = 0;
-			foreach (GSDisplayInputEntry value in m_inputsDisplayEntries.Values)
+			int index = 0;
+			foreach (GSDisplayInputEntry entry in m_inputsDisplayEntries.Values)
 			{
-				if (value.m_textbox == _textbox)
+				if (entry.m_textbox == _textbox)
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 			return -1;
 		}
@@ -371,36 +370,36 @@ namespace BravaFen.UI
 		private GSDisplayInputEntry CreateDisplayEntry(int xPosition, int yPosition, object _input)
 		{
 			string text = GSInputConverter.InputStringToFriendlyString(GSInputConverter.GetInputString(_input));
-			GSDisplayInputEntry gSDisplayInputEntry = new GSDisplayInputEntry();
-			gSDisplayInputEntry.m_label = new Label();
-			gSDisplayInputEntry.m_label.Text = text;
-			gSDisplayInputEntry.m_label.Location = new Point(xPosition, yPosition);
-			gSDisplayInputEntry.m_label.Width = 150;
-			gSDisplayInputEntry.m_label.Height = 20;
-			xPosition += gSDisplayInputEntry.m_label.Width;
-			gSDisplayInputEntry.m_textbox = new TextBox();
-			gSDisplayInputEntry.m_textbox.ReadOnly = true;
-			gSDisplayInputEntry.m_textbox.Enabled = true;
-			gSDisplayInputEntry.m_textbox.Location = new Point(xPosition, yPosition);
-			gSDisplayInputEntry.m_textbox.Width = 110;
-			gSDisplayInputEntry.m_textbox.Height = 20;
+			GSDisplayInputEntry entry = new GSDisplayInputEntry();
+			entry.m_label = new Label();
+			entry.m_label.Text = text;
+			entry.m_label.Location = new Point(xPosition, yPosition);
+			entry.m_label.Width = 150;
+			entry.m_label.Height = 20;
+			xPosition += entry.m_label.Width;
+			entry.m_textbox = new TextBox();
+			entry.m_textbox.ReadOnly = true;
+			entry.m_textbox.Enabled = true;
+			entry.m_textbox.Location = new Point(xPosition, yPosition);
+			entry.m_textbox.Width = 110;
+			entry.m_textbox.Height = 20;
 			if (m_controlerImages.ContainsKey(_input))
 			{
-				xPosition += gSDisplayInputEntry.m_textbox.Width + 5;
-				gSDisplayInputEntry.m_picture = new PictureBox();
-				gSDisplayInputEntry.m_picture.Enabled = false;
-				gSDisplayInputEntry.m_picture.Image = m_controlerImages[_input];
-				gSDisplayInputEntry.m_picture.Size = gSDisplayInputEntry.m_picture.Image.Size;
+				xPosition += entry.m_textbox.Width + 5;
+				entry.m_picture = new PictureBox();
+				entry.m_picture.Enabled = false;
+				entry.m_picture.Image = m_controlerImages[_input];
+				entry.m_picture.Size = entry.m_picture.Image.Size;
 				// Centres the image on the 20 px textbox. A 16 px image gives an offset of 2; a
 				// taller image gives a negative offset.
-				int num = (gSDisplayInputEntry.m_textbox.Height - gSDisplayInputEntry.m_picture.Height) / 2;
-				gSDisplayInputEntry.m_picture.Location = new Point(xPosition, yPosition + num);
+				int yOffset = (entry.m_textbox.Height - entry.m_picture.Height) / 2;
+				entry.m_picture.Location = new Point(xPosition, yPosition + yOffset);
 			}
 			else
 			{
-				gSDisplayInputEntry.m_picture = null;
+				entry.m_picture = null;
 			}
-			return gSDisplayInputEntry;
+			return entry;
 		}
 
 		private void SetEntryInputIndex(GSDisplayInputEntry _entry, object _input, int _inputIndex)
@@ -449,9 +448,9 @@ namespace BravaFen.UI
 			if (m_inputsToConfigure.Count > m_currentMappedButtonIndex)
 			{
 				object key = m_inputsToConfigure[m_currentMappedButtonIndex];
-				GSDisplayInputEntry gSDisplayInputEntry = m_inputsDisplayEntries[key];
-				gSDisplayInputEntry.m_textbox.BackColor = Color.LightYellow;
-				gSDisplayInputEntry.m_label.BackColor = Color.LightYellow;
+				GSDisplayInputEntry entry = m_inputsDisplayEntries[key];
+				entry.m_textbox.BackColor = Color.LightYellow;
+				entry.m_label.BackColor = Color.LightYellow;
 			}
 		}
 
@@ -469,40 +468,39 @@ namespace BravaFen.UI
 
 		private int GetCurrentInputForInput360(object _input360)
 		{
-			int num = -1;
+			int inputIndex = -1;
 			if (_input360.GetType() == typeof(GSControlsConfig.eButton))
 			{
-				num = GetCurrentPressedButton();
+				inputIndex = GetCurrentPressedButton();
 			}
 			else if (_input360.GetType() == typeof(GSControlsConfig.eAnalogControl))
 			{
-				short _value = 0;
-				num = GetCurrentPressedAxis(ref _value);
-				int num2 = _value;
+				short axisValue = 0;
+				inputIndex = GetCurrentPressedAxis(ref axisValue);
 				// An axis counts as pressed only past 24576, three quarters of the 32767 full
 				// deflection. Release waits use 8192, one quarter, so the stick must come nearly
 				// back to centre before the next entry starts polling.
-				if (Math.Abs(num2) < 24576)
+				if (Math.Abs((int)axisValue) < 24576)
 				{
-					num = -1;
+					inputIndex = -1;
 				}
-				if (num == m_inputToIgnore)
+				if (inputIndex == m_inputToIgnore)
 				{
-					num = -1;
+					inputIndex = -1;
 				}
 			}
-			return num;
+			return inputIndex;
 		}
 
 		private void ValidateCurrentEntry(int _inputIndex)
 		{
 			object key = m_inputsToConfigure[m_currentMappedButtonIndex];
-			GSDisplayInputEntry gSDisplayInputEntry = m_inputsDisplayEntries[key];
-			gSDisplayInputEntry.m_textbox.Enabled = true;
-			gSDisplayInputEntry.m_textbox.BackColor = SystemColors.Window;
-			gSDisplayInputEntry.m_label.BackColor = SystemColors.Control;
+			GSDisplayInputEntry entry = m_inputsDisplayEntries[key];
+			entry.m_textbox.Enabled = true;
+			entry.m_textbox.BackColor = SystemColors.Window;
+			entry.m_label.BackColor = SystemColors.Control;
 			m_controllerInputIndexes[key] = _inputIndex;
-			SetEntryInputIndex(gSDisplayInputEntry, key, _inputIndex);
+			SetEntryInputIndex(entry, key, _inputIndex);
 			// -1 marks an unmapped entry. Many entries may hold it, so the duplicate scan is
 			// skipped.
 			if (_inputIndex == -1)
@@ -511,17 +509,17 @@ namespace BravaFen.UI
 			}
 			// The keys are copied because changing a value in the dictionary while enumerating its
 			// Keys throws on .NET Framework 4.0.
-			List<object> list = new List<object>(m_controllerInputIndexes.Keys);
-			foreach (object item in list)
+			List<object> keys = new List<object>(m_controllerInputIndexes.Keys);
+			foreach (object item in keys)
 			{
 				// Only inputs of the same type are compared, because button and axis indexes are
 				// separate ranges. Button 3 and Axis 3 can coexist, but a second Button 3 is
 				// cleared to -1.
 				if (item != key && item.GetType() == key.GetType() && m_controllerInputIndexes[item] == _inputIndex)
 				{
-					GSDisplayInputEntry gSDisplayInputEntry2 = m_inputsDisplayEntries[item];
+					GSDisplayInputEntry otherEntry = m_inputsDisplayEntries[item];
 					m_controllerInputIndexes[item] = -1;
-					SetEntryInputIndex(gSDisplayInputEntry2, item, -1);
+					SetEntryInputIndex(otherEntry, item, -1);
 				}
 			}
 		}
@@ -564,16 +562,15 @@ namespace BravaFen.UI
 		/// </summary>
 		private int GetFirstEmptyInput()
 		{
-			int num = 0;
-			while (num < m_inputsToConfigure.Count)
+			int index = 0;
+			while (index < m_inputsToConfigure.Count)
 			{
-				object key = m_inputsToConfigure[num];
-				int num2 = m_controllerInputIndexes[key];
-				if (num2 == -1)
+				object key = m_inputsToConfigure[index];
+				if (m_controllerInputIndexes[key] == -1)
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 			return -1;
 		}
@@ -610,10 +607,10 @@ namespace BravaFen.UI
 		private void DeactivateEntry(int _numEntry)
 		{
 			object key = m_inputsToConfigure[_numEntry];
-			GSDisplayInputEntry gSDisplayInputEntry = m_inputsDisplayEntries[key];
-			gSDisplayInputEntry.m_textbox.Enabled = true;
-			gSDisplayInputEntry.m_textbox.BackColor = SystemColors.Window;
-			gSDisplayInputEntry.m_label.BackColor = SystemColors.Control;
+			GSDisplayInputEntry entry = m_inputsDisplayEntries[key];
+			entry.m_textbox.Enabled = true;
+			entry.m_textbox.BackColor = SystemColors.Window;
+			entry.m_label.BackColor = SystemColors.Control;
 		}
 
 		/// <summary>
@@ -623,27 +620,26 @@ namespace BravaFen.UI
 		/// </summary>
 		private bool WaitForInputRelease(double _timeout)
 		{
-			DateTime now = DateTime.Now;
-			int num = 0;
-			while (num != -1)
+			DateTime startTime = DateTime.Now;
+			int pressedInput = 0;
+			while (pressedInput != -1)
 			{
-				TimeSpan timeSpan = DateTime.Now - now;
+				TimeSpan timeSpan = DateTime.Now - startTime;
 				if (timeSpan.TotalSeconds > _timeout)
 				{
 					return false;
 				}
 				System.Threading.Thread.CurrentThread.Join(100);
-				num = GetCurrentPressedButton();
-				if (num == -1)
+				pressedInput = GetCurrentPressedButton();
+				if (pressedInput == -1)
 				{
-					short _value = 0;
-					num = GetCurrentPressedAxis(ref _value);
-					int num2 = _value;
-					if (num != -1 && Math.Abs(num2) < 8192)
+					short axisValue = 0;
+					pressedInput = GetCurrentPressedAxis(ref axisValue);
+					if (pressedInput != -1 && Math.Abs((int)axisValue) < 8192)
 					{
-						num = -1;
+						pressedInput = -1;
 					}
-					else if (num == m_inputToIgnore)
+					else if (pressedInput == m_inputToIgnore)
 					{
 						return true;
 					}
