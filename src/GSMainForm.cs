@@ -799,9 +799,9 @@ namespace BravaFen
                 }
             }
 
-            XmlNode node2 = ReadConfigFileNewFormat(ConfigFileNewFormat);
+            XmlNode profileNode = ReadConfigFileNewFormat(ConfigFileNewFormat);
             AudioConfig = new GSAudioConfig();
-            AudioConfig.FromXmlNode(node2);
+            AudioConfig.FromXmlNode(profileNode);
         }
 
         /// <summary>
@@ -1017,8 +1017,8 @@ namespace BravaFen
                     // discards the edits by clearing Modified, and Cancel or No stays on the tab.
                     if (m_controlsUserControl.HasValidSettings == false && m_controlsUserControl.SelectedPredefinedLayout == null)
                     {
-                        string inputConfig = Properties.Resources.TabChange_ControlsInvalid;
-                        DialogResult result = DisplayMessageBox(inputConfig,
+                        string message = Properties.Resources.TabChange_ControlsInvalid;
+                        DialogResult result = DisplayMessageBox(message,
                                                                   DEFAULT_GAME_NAME,
                                                                   MessageBoxButtons.YesNoCancel,
                                                                   MessageBoxIcon.Warning);
@@ -1294,14 +1294,14 @@ namespace BravaFen
             // When closing, Yes means "close anyway", and the other settings are still saved.
             if (m_controlsUserControl.HasValidSettings == false && m_controlsUserControl.SelectedPredefinedLayout == null)
             {
-                string inputConfig = Properties.Resources.Controls_Settings_Invalid_Not_Saved;
+                string message = Properties.Resources.Controls_Settings_Invalid_Not_Saved;
                 MessageBoxButtons buttons = MessageBoxButtons.OKCancel;
                 if (_bClosing)
                 {
-                    inputConfig = Properties.Resources.Controls_Settings_Invalid_Ask_Close;
+                    message = Properties.Resources.Controls_Settings_Invalid_Ask_Close;
                     buttons = MessageBoxButtons.YesNoCancel;
                 }
-                DialogResult res = DisplayMessageBox(inputConfig,
+                DialogResult res = DisplayMessageBox(message,
                                                          DEFAULT_GAME_NAME ,
                                                          buttons, 
                                                          MessageBoxIcon.Warning);
@@ -1317,14 +1317,14 @@ namespace BravaFen
             // be saved.
             if (VideoModeIsValid(GraphicsConfig.VideoMode) == false)
             {
-                string videoConfig = Properties.Resources.Video_Settings_Invalid_Not_Saved;
+                string message = Properties.Resources.Video_Settings_Invalid_Not_Saved;
                 MessageBoxButtons buttons = MessageBoxButtons.OKCancel;
                 if (_bClosing)
                 {
-                    videoConfig = Properties.Resources.Video_Settings_Invalid_Ask_Close;
+                    message = Properties.Resources.Video_Settings_Invalid_Ask_Close;
                     buttons = MessageBoxButtons.YesNoCancel;
                 }
-                DialogResult res = DisplayMessageBox(videoConfig,
+                DialogResult res = DisplayMessageBox(message,
                                                         DEFAULT_GAME_NAME,
                                                         buttons, 
                                                         MessageBoxIcon.Warning);
@@ -1769,7 +1769,6 @@ namespace BravaFen
         #region IGSUIControlerMessageReceiver
         public void NextControl()
         {
-            Control controlWithFocus = GetControlWithFocus(this.Controls);
             // SendKeys targets the active window, so with a message box open the Tab moves between
             // its buttons.
             SendKeys.Send("{TAB}");
@@ -1777,7 +1776,6 @@ namespace BravaFen
 
         public void PreviousControl()
         {
-            Control controlWithFocus = GetControlWithFocus(this.Controls);
             SendKeys.Send("+{TAB}");
         }
 

@@ -566,14 +566,14 @@ namespace BravaFen.ConfigData
                 {
                     string axisName = SafeGetXmlAttributeValue(xmlNode.Attributes.GetNamedItem("name"));
                     string strAxisIndex = SafeGetXmlAttributeValue(xmlNode.Attributes.GetNamedItem("axis_index"));
-                    float tmp;
-                    object result = GSInputConverter.GetAnalogInputFromString(axisName, out tmp);
+                    float fDirection;
+                    object result = GSInputConverter.GetAnalogInputFromString(axisName, out fDirection);
                     if (result != null)
                     {
-                        eAnalogControl eB = (eAnalogControl)result;
+                        eAnalogControl eA = (eAnalogControl)result;
                         int axisIndex = -1;
                         if (!int.TryParse(strAxisIndex, out axisIndex)) axisIndex = -1;
-                        m_controllerAxisMapping[eB] = axisIndex;
+                        m_controllerAxisMapping[eA] = axisIndex;
                     }
                 }
 
@@ -813,19 +813,19 @@ namespace BravaFen.ConfigData
                     m_controlXmlNodes[eControl] = controlNode;
                 }
 
-                XmlNode controlNode2 = m_controlXmlNodes[eControl];
+                XmlNode inputNode = m_controlXmlNodes[eControl];
                 // For an element, RemoveAll drops both attributes and children, so the node is
                 // rewritten from scratch.
-                controlNode2.RemoveAll();
+                inputNode.RemoveAll();
 
                 XmlAttribute attribute = m_document.CreateAttribute("name");
                 attribute.Value = GetControlName(eControl);
-                controlNode2.Attributes.Append(attribute);
+                inputNode.Attributes.Append(attribute);
                 attribute = m_document.CreateAttribute("typematic");
                 attribute.Value = "false";
-                controlNode2.Attributes.Append(attribute);
+                inputNode.Attributes.Append(attribute);
                 
-                SetControlInputsToXmlNode(controlNode2, eControl, m_controlInputSets[eControl]);
+                SetControlInputsToXmlNode(inputNode, eControl, m_controlInputSets[eControl]);
             }
         }
 
@@ -912,16 +912,16 @@ namespace BravaFen.ConfigData
 
             // Only one of these tests can match. An input of any other type keeps the element's
             // default ElementType.
-            Type _inputType = _input.GetType();
-            if (_inputType == typeof(eButton))
+            Type inputType = _input.GetType();
+            if (inputType == typeof(eButton))
             {
                 element.ElementType = GSElementSet.ElementType.button;
             }
-            if (_inputType == typeof(eSBInput))
+            if (inputType == typeof(eSBInput))
             {
                 element.ElementType = GSElementSet.ElementType.key;
             }
-            if (_inputType == typeof(eAnalogControl))
+            if (inputType == typeof(eAnalogControl))
             {
                 element.ElementType = GSElementSet.ElementType.analog;
             }
@@ -1168,8 +1168,7 @@ namespace BravaFen.ConfigData
                 return eGameControls.None;
             }
 
-            eGameControls ret = m_displayControl[_controlName];
-            return ret;
+            return m_displayControl[_controlName];
         }
 
         public static GSControlsConfig FromConfig(GSControlsConfig _controlsConfig)

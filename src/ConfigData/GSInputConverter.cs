@@ -487,8 +487,7 @@ namespace BravaFen.ConfigData
 		/// </summary>
 		public static object GetInputFromEnumString(string _enumString)
 		{
-			object input = null;
-			input = ParseEnum(_enumString, typeof(GSControlsConfig.eSBInput));
+			object input = ParseEnum(_enumString, typeof(GSControlsConfig.eSBInput));
 			if (input != null)
 			{
 				return input;
@@ -551,13 +550,13 @@ namespace BravaFen.ConfigData
 				return null;
 			}
 			string strParsedInput = _inputString;
-			bool bNoInput = false;
+			bool bNegative = false;
 			// The length check keeps a lone "-" from being treated as a sign, so it is looked up
 			// as an ordinary string.
 			if (strParsedInput.StartsWith("-") && strParsedInput.Length > 1)
 			{
 				strParsedInput = strParsedInput.Substring(1);
-				bNoInput = true;
+				bNegative = true;
 			}
 			if (m_inputFriendlyDisplay.ContainsKey(strParsedInput))
 			{
@@ -565,7 +564,7 @@ namespace BravaFen.ConfigData
 				// If the stored display text is null, which happens for a button or analog name
 				// without a resource, this yields "-" alone. An unsigned input yields null
 				// instead.
-				if (bNoInput)
+				if (bNegative)
 				{
 					strFriendly = "-" + strFriendly;
 				}
@@ -582,11 +581,11 @@ namespace BravaFen.ConfigData
 		public static string FriendlyStringToInputString(string _friendlyString)
 		{
 			string strParsedFriendlyString = _friendlyString;
-			bool bNoInput = false;
+			bool bNegative = false;
 			if (strParsedFriendlyString.StartsWith("-") && strParsedFriendlyString.Length > 1)
 			{
 				strParsedFriendlyString = strParsedFriendlyString.Substring(1);
-				bNoInput = true;
+				bNegative = true;
 			}
 			// This is a linear reverse search that returns the first id whose display text matches
 			// exactly. If two inputs share the same display text, the one returned depends on the
@@ -596,7 +595,7 @@ namespace BravaFen.ConfigData
 				if (m_inputFriendlyDisplay[strId] == strParsedFriendlyString)
 				{
 					string strInputValue = strId;
-					if (bNoInput)
+					if (bNegative)
 					{
 						strInputValue = "-" + strInputValue;
 					}
@@ -616,8 +615,7 @@ namespace BravaFen.ConfigData
 		{
 			try
 			{
-				object obj = Enum.Parse(_enumType, _enumString, true);
-				return obj;
+				return Enum.Parse(_enumType, _enumString, true);
 			}
 			catch (System.Exception)
 			{

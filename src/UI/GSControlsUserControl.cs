@@ -283,7 +283,7 @@ namespace BravaFen.UI
             // Refreshes the static controller state read by UpdateControllerStatus. Controls are
             // rebuilt only when the status changes, so the device check boxes aren't reset every 3
             // s.
-            bool bHasController = BravaFen.ConfigData.GSControlsConfig.UpdateControllerStatus();
+            BravaFen.ConfigData.GSControlsConfig.UpdateControllerStatus();
             eControllerStatus previous = m_controllerStatus;
             UpdateControllerStatus();
             if (previous != m_controllerStatus)

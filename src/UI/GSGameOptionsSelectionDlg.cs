@@ -106,7 +106,7 @@ namespace BravaFen.UI
                         if (strValues.Length > 1)
                         {
                             string foundCulture = strValues[1];
-                            foundCulture = SavedCultureNameToDisplayName(foundCulture);
+                            foundCulture = SavedCultureNameToCultureName(foundCulture);
 
                             CultureInfo culture = CultureInfo.InvariantCulture;
                             try
@@ -134,13 +134,13 @@ namespace BravaFen.UI
                 // used above.
                 CultureInfo culture = CultureInfo.CurrentUICulture;
 
-                string steamKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Giana Sisters - Twisted Dreams";
+                string installKey = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\Giana Sisters - Twisted Dreams";
 
                 RegistryKey subKey = null;
                 string strLanguage = "";
                 if (Registry.LocalMachine != null)
                 {
-                    subKey = Registry.LocalMachine.OpenSubKey(steamKey);
+                    subKey = Registry.LocalMachine.OpenSubKey(installKey);
                 }
                 if (subKey != null)
                 {
@@ -154,7 +154,7 @@ namespace BravaFen.UI
                     // get language from registry
                     try
                     {
-                        strLanguage = SavedCultureNameToDisplayName(strLanguage);
+                        strLanguage = SavedCultureNameToCultureName(strLanguage);
                         culture = CultureInfo.GetCultureInfo(strLanguage);
                     }
                     catch (Exception)
@@ -187,16 +187,16 @@ namespace BravaFen.UI
             return res;
         }
 
-        internal static string SavedCultureNameToDisplayName(string _strCulture)
+        internal static string SavedCultureNameToCultureName(string _strCulture)
         {
             _strCulture = _strCulture.Replace('_', '-');
             return _strCulture;
         }
 
-        internal static string DisplayNameToSavedCultureName(string _displayName)
+        internal static string CultureNameToSavedCultureName(string _cultureName)
         {
-            _displayName = _displayName.Replace('-', '_');
-            return _displayName;
+            _cultureName = _cultureName.Replace('-', '_');
+            return _cultureName;
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace BravaFen.UI
         internal static void SaveLanguage(CultureInfo _selectedCulture, string _filePath)
         {
             string strCulture = _selectedCulture.Name;
-            strCulture = DisplayNameToSavedCultureName(strCulture);
+            strCulture = CultureNameToSavedCultureName(strCulture);
             string strLocale = "locale=" + strCulture;
 
             // Overwrites the whole file with this one line, e.g. "locale=de_DE", so any other

@@ -1508,16 +1508,16 @@ namespace BravaFen.UI
             byte[] keyState = new byte[256];
             // Accessing Handle creates the window handle if it does not exist yet.
             GSControlsConfig.UpdateInputsState(Handle);
-            int validKeys = GSControlsConfig.GetInGameKeysState(keyState, keyState.Length);
+            GSControlsConfig.GetInGameKeysState(keyState, keyState.Length);
 
             // Get the valid keycode
             GSControlsConfig.eSBInput dinputKeyCode = GSControlsConfig.eSBInput.SB_KEY_NONE;
             // Only codes 0 to 159 are scanned, so an input code of 160 or more can never be
             // captured from the keyboard here. The loop stops at the first pressed key, so when
             // several keys are held the lowest code is recorded.
-            for (int q = 0; q < 160; q++) // Maximum DIK supported
+            for (int i = 0; i < (int)GSControlsConfig.eSBInput.SB_KEY_END_MARKER; i++)
             {
-                GSControlsConfig.eSBInput sbKeyCode = (GSControlsConfig.eSBInput)q;
+                GSControlsConfig.eSBInput sbKeyCode = (GSControlsConfig.eSBInput)i;
 
                 // For some reason C# has a problem with extended keys so need to map keys via VK_
                 System.Windows.Forms.Keys vk = MapVK_to_SB(sbKeyCode);
@@ -1526,7 +1526,7 @@ namespace BravaFen.UI
                 // the event.
                 if ((GetAsyncKeyState(vk) & 0x8000) != 0)
                 {
-                    dinputKeyCode = (GSControlsConfig.eSBInput)q;
+                    dinputKeyCode = sbKeyCode;
                     break;
                 }
             }

@@ -155,11 +155,7 @@ namespace BravaFen.UI
 			ProcessStartInfo processStartInfo = new ProcessStartInfo(_gameExePath);
 			processStartInfo.WorkingDirectory = _workingDirectory;
 			processStartInfo.Arguments = _arguments;
-			string gameExeName = System.IO.Path.GetFileNameWithoutExtension(_gameExePath);
-			System.Diagnostics.Process[] processes = Process.GetProcessesByName(gameExeName);
-			Process proc;
-			
-			proc = Process.Start(processStartInfo);
+			Process proc = Process.Start(processStartInfo);
 			// Check if process is started
 			Thread.CurrentThread.Join(2000);
 			// False when no process was started or it had already exited within those 2 seconds.
@@ -203,7 +199,6 @@ namespace BravaFen.UI
 			string executablePath;
 			string optionalLaunchArgument;
 			string fullGameDir;
-			bool val;
 
 			this.m_playGameButton.Image = global::BravaFen.Properties.Resources.EN_PLAY_NORMAL;
 			// Stored in a field while its dialog is open so EnsureFormHasFocus brings this dialog,
@@ -238,7 +233,7 @@ namespace BravaFen.UI
 			{
 				optionalLaunchArgument = "";
 				fullGameDir = Path.GetFullPath(GAME_DIRECTORY);
-				val = this.LaunchGame(executablePath, fullGameDir, optionalLaunchArgument);
+				this.LaunchGame(executablePath, fullGameDir, optionalLaunchArgument);
 			}
 			// The launcher exits whether or not the game started.
 			GSLauncherForm.Instance = null;
@@ -251,8 +246,7 @@ namespace BravaFen.UI
 			// Gamepad messages go to the settings form while its modal dialog is shown, and come
 			// back to this form once it closes.
 			m_gamepadUIControlHandler.MessageReceiver = m_configForm;
-			bool bXBoxPadConnected = false;
-			bXBoxPadConnected = GSUIInputActions.Instance.GetController().IsConnected();
+			bool bXBoxPadConnected = GSUIInputActions.Instance.GetController().IsConnected();
 			// Big picture mode needs a gamepad that was used and configured, or a connected Xbox
 			// pad.
 			if((this.m_usedPadForAction && this.m_padConfigured) || bXBoxPadConnected)

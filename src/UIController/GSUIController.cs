@@ -142,9 +142,9 @@ namespace BravaFen.UIController {
             List<object> analogControlPressed = new List<object>();
             List<float> values = new List<float>();
             // analogControlPressed and values are parallel lists: values[i] belongs to
-            // analogControlPressed[i]. The 0.5 threshold is checked again per value in
+            // analogControlPressed[i]. The threshold is checked again per value in
             // UpdateSingleControlState, where the sign is also tested.
-            if (GSControlsConfig.AnalogControlPressed(0.5f)) {
+            if (GSControlsConfig.AnalogControlPressed(GSControlsConfig.DEFAULT_ANALOG_TRIGGER_THRESHOLD)) {
                 GSControlsConfig.GetPressedAnalogControls(analogControlPressed, values);
             }
             // Must run before RaiseEvents so that FIRST_ACTIVE reflects this tick's input.
@@ -276,10 +276,10 @@ namespace BravaFen.UIController {
                         // break only exits this inner loop, which is why active is checked again
                         // below.
                         for (int i = 0; i < _analogControlPressed.Count; ++i) {
-                            GSControlsConfig.eAnalogControl ac = ((GSControlsConfig.eAnalogControl)analogInput);
-                            GSControlsConfig.eAnalogControl bc = ((GSControlsConfig.eAnalogControl)(_analogControlPressed[i]));
-                            if (ac == bc) {
-                                if (Math.Abs(_values[i]) > 0.5 && _values[i] * direction > 0f) {
+                            GSControlsConfig.eAnalogControl analogControl = (GSControlsConfig.eAnalogControl)analogInput;
+                            GSControlsConfig.eAnalogControl pressedControl = (GSControlsConfig.eAnalogControl)_analogControlPressed[i];
+                            if (analogControl == pressedControl) {
+                                if (Math.Abs(_values[i]) > GSControlsConfig.DEFAULT_ANALOG_TRIGGER_THRESHOLD && _values[i] * direction > 0f) {
                                     active = true;
                                     break;
                                 }

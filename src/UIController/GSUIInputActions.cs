@@ -272,7 +272,7 @@ namespace BravaFen.UIController
         private void AquireController()
         {
             //first see if any new ones where added
-            int nController_Count = SteamController.GetConnectedControllers(m_controllerHandles);
+            SteamController.GetConnectedControllers(m_controllerHandles);
 
             //if controllers changed, change default
             if (m_controller.Handle != m_controllerHandles[0])
