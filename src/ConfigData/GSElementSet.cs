@@ -179,41 +179,41 @@ namespace BravaFen.ConfigData
                         element.Node = node;
 
                         // Parse type
-                        string type = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("type"));
+                        string value = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("type"));
                         // Comparison ignores case. A missing or empty type keeps the default,
                         // button (the first enum member), and any unrecognised value also becomes
                         // button.
-                        if (!string.IsNullOrEmpty(type))
+                        if (!string.IsNullOrEmpty(value))
                         {
-                            if (type.ToLower() == "key")
+                            if (value.ToLower() == "key")
                                 element.ElementType = ElementType.key;
-                            else if (type.ToLower() == "analog")
+                            else if (value.ToLower() == "analog")
                                 element.ElementType = ElementType.analog;
                             else
                                 element.ElementType = ElementType.button;
                         }
 
                         // Parse Button (Check for control name for being compatible with the old system)
-                        type = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("button"));
+                        value = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("button"));
                         // Falls back to "control", the attribute UpdateXml writes for analog
                         // elements. "button" wins when both are present.
-                        if (string.IsNullOrEmpty(type))
+                        if (string.IsNullOrEmpty(value))
                         {
-                            type = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("control"));
+                            value = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("control"));
                         }
-                        if (!string.IsNullOrEmpty(type))
+                        if (!string.IsNullOrEmpty(value))
                         {
-                            element.Button = type;
+                            element.Button = value;
                         }
 
                         // Parse active
-                        type = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("active"));
+                        value = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("active"));
 
                         // A missing or empty attribute leaves Active false. Any value other than
                         // "true" (any case) is also false.
-                        if (!string.IsNullOrEmpty(type))
+                        if (!string.IsNullOrEmpty(value))
                         {
-                            if (type.ToLower() == "true")
+                            if (value.ToLower() == "true")
                             {
                                 element.Active = true;
                             }
@@ -225,14 +225,14 @@ namespace BravaFen.ConfigData
 
 
                         // Parse trigger value (for analog stick only)
-                        type = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("trigger_value"));
+                        value = GSControlsConfig.SafeGetXmlAttributeValue(node.Attributes.GetNamedItem("trigger_value"));
                         // Set for every element type, not only analog. It stays 0.5 when the
                         // attribute is missing or does not parse.
                         element.Trigger = 0.5f;
-                        if (!string.IsNullOrEmpty(type))
+                        if (!string.IsNullOrEmpty(value))
                         {
                             float trigger = 0.5f;
-                            if (float.TryParse(type, NumberStyles.Any, CultureInfo.InvariantCulture, out trigger))
+                            if (float.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out trigger))
                             {
                                 element.Trigger = trigger;
                             }
@@ -282,10 +282,10 @@ namespace BravaFen.ConfigData
         {
             // Returns the first active element in list order, which after FromXml is document
             // order.
-            foreach (SBElement m_element in m_elements)
+            foreach (SBElement element in m_elements)
             {
-                if (m_element.Active)
-                    return m_element;
+                if (element.Active)
+                    return element;
             }
             return null;
 

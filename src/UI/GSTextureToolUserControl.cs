@@ -318,11 +318,7 @@ namespace BravaFen.UI
         /// <param name="_graphics"></param>
         private void DrawPicture( Graphics _graphics )
         {
-            // First of all compute scale
-            int     controlWidth = pictureBox1.Width - 2*PICTURE_MARGIN;
-            int     controlHeight = pictureBox1.Height - 2*PICTURE_MARGIN;
-
-            // Now alter the draw rectangle so it fits inside the control
+            // Alter the draw rectangle so it fits inside the control
             Rectangle       renderingRectangle = m_transformHelper.GetDrawingRectangleFromPictureRectangle(new Rectangle(new Point(0, 0), m_bitmap.Size));
 
             // Now draw
