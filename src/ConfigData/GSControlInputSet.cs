@@ -226,9 +226,7 @@ namespace BravaFen.ConfigData
         //--------------------------------------------------------------------------------------
         public GSControlInputSet Duplicate()
         {
-            GSControlInputSet c = new GSControlInputSet(this);
-
-            return c;
+            return new GSControlInputSet(this);
         }
 
         //--------------------------------------------------------------------------------------

@@ -67,13 +67,13 @@ namespace BravaFen.ConfigData
                 // with a declaration or comment, that node has no children, the loop never runs,
                 // and default pictures are returned.
                 System.Xml.XmlNode configNode = xmlConfig.FirstChild;
-                System.Xml.XmlNode pressKeyNode = configNode.FirstChild;
-                while (pressKeyNode != null)
+                System.Xml.XmlNode pictureNode = configNode.FirstChild;
+                while (pictureNode != null)
                 {
-                    if (pressKeyNode.NodeType == System.Xml.XmlNodeType.Element &&
-                        pressKeyNode.Name == "PictureInfo")
+                    if (pictureNode.NodeType == System.Xml.XmlNodeType.Element &&
+                        pictureNode.Name == "PictureInfo")
                     {
-                        GSPictureInfo pictureEntry = ReadPictureInfo(pressKeyNode);
+                        GSPictureInfo pictureEntry = ReadPictureInfo(pictureNode);
                         if (pictureEntry.World == ePictureWorld.Cute)
                         {
                             config.CutePictureInfo = pictureEntry;
@@ -83,7 +83,7 @@ namespace BravaFen.ConfigData
                             config.DarkPictureInfo = pictureEntry;
                         }
                     }
-                    pressKeyNode = pressKeyNode.NextSibling;
+                    pictureNode = pictureNode.NextSibling;
                 }
                 return config;
             }
@@ -230,12 +230,12 @@ namespace BravaFen.ConfigData
         /// </summary>
         private static string SafeGetXmlAttributeValue(System.Xml.XmlNode _node, string _name)
         {
-            System.Xml.XmlNode rootAttributeNode = _node.Attributes.GetNamedItem(_name);
-            if (rootAttributeNode == null || rootAttributeNode.Value == null)
+            System.Xml.XmlNode attributeNode = _node.Attributes.GetNamedItem(_name);
+            if (attributeNode == null || attributeNode.Value == null)
             {
                 return "";
             }
-            return rootAttributeNode.Value;
+            return attributeNode.Value;
         }
 
         /// <summary>
@@ -243,8 +243,8 @@ namespace BravaFen.ConfigData
         /// </summary>
         private static string GetWorkingDirectory()
         {
-            string landPathPC = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), GSMainForm.DEFAULT_GAME_NAME);
-            return System.IO.Path.Combine(landPathPC, "Portrait");
+            string userGameFolder = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), GSMainForm.DEFAULT_GAME_NAME);
+            return System.IO.Path.Combine(userGameFolder, "Portrait");
         }
     }
 }

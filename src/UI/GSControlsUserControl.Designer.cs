@@ -423,8 +423,7 @@ namespace BravaFen.UI
             {
                 if (radioButtonPredefinedLayout.Checked == false) return null;
 
-                GSControlLayout layout = GetSelectedLayout();
-                return layout;
+                return GetSelectedLayout();
             }
         }
 
@@ -518,8 +517,6 @@ namespace BravaFen.UI
         {
             // Verify Input Conflict
             if (_source == null || string.IsNullOrEmpty(_source.Text)) return;
-            string strSourceValue = _source.Text;
-
             m_hasValidSettings = true;
 
             foreach (GSInputSetUserControl view in m_controlInputViews.Values)
@@ -860,12 +857,12 @@ namespace BravaFen.UI
 
         private TextBox GetCurrentEnabledControlTextbox()
         {
-            foreach (GSInputSetUserControl iuc in m_controlInputViews.Values)
+            foreach (GSInputSetUserControl view in m_controlInputViews.Values)
             {
-                TextBox tb = iuc.GetCurrentControlTextbox();
-                if (tb != null && tb.Enabled)
+                TextBox textBox = view.GetCurrentControlTextbox();
+                if (textBox != null && textBox.Enabled)
                 {
-                    return tb;
+                    return textBox;
                 }
             }
             return null;
@@ -873,12 +870,12 @@ namespace BravaFen.UI
 
         private GSInputSetUserControl GetCurrentInputUserControlView()
         {
-            foreach (GSInputSetUserControl iuc in m_controlInputViews.Values)
+            foreach (GSInputSetUserControl view in m_controlInputViews.Values)
             {
-                TextBox tb = iuc.GetCurrentControlTextbox();
-                if (tb != null && tb.Enabled)
+                TextBox textBox = view.GetCurrentControlTextbox();
+                if (textBox != null && textBox.Enabled)
                 {
-                    return iuc;
+                    return view;
                 }
             }
             return null;
