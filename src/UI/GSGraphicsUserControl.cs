@@ -339,9 +339,6 @@ namespace BravaFen.UI
 
             m_config.VSync = checkBoxVSync.Checked;
 
-            int refreshRate = GetSelectedRefreshRate();
-            int format = GetSelectedBitsPerPixelFormat();
-
             // The shadows, shader, particle, antialiasing and distortion combos must have a
             // selection here, because ToString is called on each SelectedItem. Matching is by
             // localized text, so the items must come from the same GetLocalizedText lookup used in
@@ -394,7 +391,7 @@ namespace BravaFen.UI
             if (m_config == null)
                 return default(SBVideoMode);
 
-            SBVideoMode res = m_config.VideoMode;
+            SBVideoMode result = m_config.VideoMode;
 
             string strSelectedRes = m_resolutionCB.SelectedItem as string;
             if (!string.IsNullOrEmpty(strSelectedRes))
@@ -419,13 +416,13 @@ namespace BravaFen.UI
 
                 // The resolution string carries no adapter data, so the adapter index and primary
                 // flag are copied from the config's current mode.
-                sbVideoMode.NumAdapter = res.NumAdapter;
-                sbVideoMode.IsPrimaryDevice = res.IsPrimaryDevice;
+                sbVideoMode.NumAdapter = result.NumAdapter;
+                sbVideoMode.IsPrimaryDevice = result.IsPrimaryDevice;
 
-                res = sbVideoMode;
+                result = sbVideoMode;
             }
 
-            return res;
+            return result;
         }
 
         /// <summary>
@@ -467,9 +464,9 @@ namespace BravaFen.UI
                 m_modified = true;
             }
 
-            string res = (string)m_resolutionCB.SelectedItem;
+            string resolution = (string)m_resolutionCB.SelectedItem;
 
-            if (string.IsNullOrEmpty(res) || (!res.StartsWith("1920x1080") && !res.StartsWith("1280x720")))
+            if (string.IsNullOrEmpty(resolution) || (!resolution.StartsWith("1920x1080") && !resolution.StartsWith("1280x720")))
             {
                 m_resolutionCB.SelectedItem = "1920x1080";
                 m_modified = true;
@@ -758,11 +755,11 @@ namespace BravaFen.UI
             // first entry is selected.
             string oldSelectedResolution = m_resolutionCB.SelectedItem as string;
             m_resolutionCB.Items.Clear();
-            foreach (string res in resolutionList)
+            foreach (string resolution in resolutionList)
             {
-                if ( ! m_resolutionCB.Items.Contains(res) )
+                if ( ! m_resolutionCB.Items.Contains(resolution) )
                 {
-                    m_resolutionCB.Items.Add(res);
+                    m_resolutionCB.Items.Add(resolution);
                 }
             }
 
@@ -803,8 +800,7 @@ namespace BravaFen.UI
 
         private string GetSelectedAspectRatio()
         {
-            string ratio = m_aspectRatioCB.SelectedItem as string;
-            return ratio;
+            return m_aspectRatioCB.SelectedItem as string;
         }
 
         /// <summary>

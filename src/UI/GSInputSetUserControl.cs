@@ -707,9 +707,9 @@ namespace BravaFen.UI
         /// </summary>
         private void RestoreSlaves()
         {
-            foreach (GSInputSetUserControl slaveWindows in m_slavedInputSets)
+            foreach (GSInputSetUserControl slave in m_slavedInputSets)
             {
-                slaveWindows.Restore();
+                slave.Restore();
             }
 
             // The slaves now show their stored inputs again. This control's bindings are passed to
@@ -885,7 +885,7 @@ namespace BravaFen.UI
         /// </summary>
         string m_strLastInputyKeyText = "";
         private bool m_hasValidSettings = false;
-		int m_maxEditableControls = 2; // By default, it's 2 to preserve old sets configurations
+		int m_maxEditableControls = GSControlsConfig.DEFAULT_INPUT_NUM_ALTERNATIVES; // By default, as many as a default set holds, to preserve old sets configurations
         private List<TextBox> m_textBoxes = new List<TextBox>(); //!< Buttons/Keys association textboxes
         bool m_readOnly = false;
         GSControlsConfig m_config = null;
@@ -913,7 +913,7 @@ namespace BravaFen.UI
         public event EventHandler InputValueChanged = null;
 
         // Helper function to translate Virtual Key codes
-        private Keys MapVK_to_SB(GSControlsConfig.eSBInput _sbkey)
+        private Keys MapSB_to_VK(GSControlsConfig.eSBInput _sbkey)
         {
             // Several codes map to the same Keys value. For example, SB_KEY_NUMPADMINUS and
             // SB_KEY_SUBTRACT both give Keys.Subtract, and SB_KEY_BACK and SB_KEY_BACKSPACE both
@@ -1520,7 +1520,7 @@ namespace BravaFen.UI
                 GSControlsConfig.eSBInput sbKeyCode = (GSControlsConfig.eSBInput)i;
 
                 // For some reason C# has a problem with extended keys so need to map keys via VK_
-                System.Windows.Forms.Keys vk = MapVK_to_SB(sbKeyCode);
+                System.Windows.Forms.Keys vk = MapSB_to_VK(sbKeyCode);
                 // GetAsyncKeyState sets the high bit (0x8000) while the key is down at the moment
                 // of the call, so this reads live keyboard state rather than the key carried by
                 // the event.
