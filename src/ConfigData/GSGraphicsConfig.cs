@@ -620,23 +620,12 @@ namespace BravaFen.ConfigData
                 FileStream configfile = new FileStream( _filename, FileMode.Create, FileAccess.Write );
                 StreamWriter configWriter = new StreamWriter( configfile );
 
-                int width = 0;
-                int height = 0;
-                int bpp = 0;
-                int refresh = 0;
-
                 SBVideoMode video = m_videoMode;
 
-                width = video.XRes;
-                height = video.YRes;
-                bpp = video.BitsPerPixel;
-                refresh = video.RefreshRate;
-
-
-                configWriter.WriteLine( string.Format( "width={0}", width ) );
-                configWriter.WriteLine( string.Format( "height={0}", height ) );
-                configWriter.WriteLine( string.Format( "bits_per_pixel={0}", bpp ) );
-                configWriter.WriteLine( string.Format( "refresh_rate={0}", refresh ) );
+                configWriter.WriteLine( string.Format( "width={0}", video.XRes ) );
+                configWriter.WriteLine( string.Format( "height={0}", video.YRes ) );
+                configWriter.WriteLine( string.Format( "bits_per_pixel={0}", video.BitsPerPixel ) );
+                configWriter.WriteLine( string.Format( "refresh_rate={0}", video.RefreshRate ) );
                 configWriter.WriteLine( string.Format( "fullscreen={0}", m_fullScreenMode.ToString().ToLower() ) );
                 configWriter.WriteLine( string.Format( "vsync={0}", m_vsync.ToString().ToLower() ) );
                 configWriter.WriteLine( string.Format( "shader_quality={0}", m_shaderQuality.ToString().ToLower() ) );
